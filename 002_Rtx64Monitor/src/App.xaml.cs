@@ -1,0 +1,8 @@
+using System.Security.AccessControl;
+
+namespace Rtx64Monitor
+{
+    public partial class App
+    {
+    }
+}

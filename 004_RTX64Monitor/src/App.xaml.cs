@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace Rtx64Monitor
+{
+	public partial class App : Application
+	{
+	}
+}

@@ -1,0 +1,33 @@
+namespace RTX64Monitor.Properties {
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "14.0.0.0")]
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+        public static Settings Default {
+            get {
+                return defaultInstance;
+            }
+        }
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public global::System.Collections.Specialized.StringCollection ShownCustomEvents {
+            get {
+                return ((global::System.Collections.Specialized.StringCollection)(this["ShownCustomEvents"]));
+            }
+            set {
+                this["ShownCustomEvents"] = value;
+            }
+        }
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool TriggerNextCollectionStart {
+            get {
+                return ((bool)(this["TriggerNextCollectionStart"]));
+            }
+            set {
+                this["TriggerNextCollectionStart"] = value;
+            }
+        }
+    }
+}
