@@ -86,12 +86,15 @@ namespace BootConfigurationData
             ManagementBaseObject[] mgrObjects;
             bcdObject.EnumerateElements(out mgrObjects);
 
-            // For each subelement, run another instance of BCDDataElement for it.
+            // For each subelement, run another instance of BCDDataElement for it, named by the types
+            // of this object's application, so an OS loader's element is not taken for the boot
+            // manager's element of the same code.
+            string context = BCDNameLookUp.ElementContext(bcdObject.Type);
             if (mgrObjects != null)
             {
                 foreach (ManagementBaseObject obj in mgrObjects)
                 {
-                    BCDDataElement element = new BCDDataElement(obj, level + 1);
+                    BCDDataElement element = new BCDDataElement(obj, level + 1, context);
                     // When a child is the description element, its formatted text replaces this
                     // object's name, so the object shows under its description rather than its Id;
                     // if several match, the last one wins.
@@ -120,14 +123,14 @@ namespace BootConfigurationData
             }
         }
 
-        internal BCDDataElement(ManagementBaseObject managementBaseObject, int level)
+        internal BCDDataElement(ManagementBaseObject managementBaseObject, int level, string context)
         {
             Level = level;
 
             object typeKey = managementBaseObject.GetPropertyValue("Type");
             // The return value is ignored: typeKey keeps the raw Type value if no name is found,
             // and that value becomes Name.
-            BCDNameLookUp.Singleton.GetKey(ref typeKey, "BcdLibraryElementTypes");
+            BCDNameLookUp.Singleton.GetKey(ref typeKey, context);
             Name = typeKey.ToString();
 
             string bcdStoreName;

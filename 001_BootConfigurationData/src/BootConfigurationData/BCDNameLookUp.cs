@@ -156,7 +156,38 @@ namespace BootConfigurationData
                 DictList.Add(this["BCDConstants.BcdSetupTemplateElementTypes"]);
                 BCDDictionaryMap.Add("BcdLibraryElementTypes", DictList);
 
+                // An application object's elements are the library's and its own application's.
+                foreach (string application in new[] { "BcdBootMgrElementTypes", "BcdOSLoaderElementTypes", "BcdResumeElementTypes" })
+                {
+                    DictList = new List<Dictionary<uint, Enum>>();
+                    DictList.Add(this["BCDConstants.BcdLibraryElementTypes"]);
+                    DictList.Add(this["BCDConstants." + application]);
+                    BCDDictionaryMap.Add(application, DictList);
+                }
+
             }
+        }
+
+        /// <summary>
+        /// The context that names the elements of an object of this type: an application object
+        /// (type 0x1.......) names its application in the low 20 bits, 1 and 2 being boot managers.
+        /// </summary>
+        internal static string ElementContext(uint objectType)
+        {
+            if ((objectType >> 28) == 1)
+            {
+                switch (objectType & 0xFFFFF)
+                {
+                    case 1:
+                    case 2:
+                        return "BcdBootMgrElementTypes";
+                    case 3:
+                        return "BcdOSLoaderElementTypes";
+                    case 4:
+                        return "BcdResumeElementTypes";
+                }
+            }
+            return "BcdLibraryElementTypes";
         }
 
         /// <summary>
@@ -172,12 +203,13 @@ namespace BootConfigurationData
             // still looked up.
             if (!(Data is string) && !String.IsNullOrEmpty(context))
             {
-                // This throws if Data cannot be converted to a non-negative value that fits in 32
-                // bits.
-                var uintdata = Convert.ToUInt32(Data);
+                // This throws if Data cannot be converted to a non-negative value. A value past 32
+                // bits (a 64-bit integer element) names nothing and is kept as it is.
+                var longdata = Convert.ToUInt64(Data);
+                var uintdata = (uint)longdata;
                 List<Dictionary<uint, Enum>> DictList;
                 // An unknown context leaves Data unchanged and returns false.
-                if (BCDDictionaryMap.TryGetValue(context, out DictList))
+                if (longdata <= uint.MaxValue && BCDDictionaryMap.TryGetValue(context, out DictList))
                 {
                     foreach (var dict in DictList)
                     {
