@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using IntervalZero.RTX64;
 using IntervalZero.RTX64.Monitor;
-using IntervalZero.RTX64.Monitor.Subsystem;
+using static IntervalZero.RTX64.Monitor.Subsystem;
 
 namespace Rtx64Monitor
 {
@@ -604,8 +604,8 @@ namespace Rtx64Monitor
             // The tree height follows the window height minus a fixed 218. For example, a window
             // 800 high gives a MaxHeight of 582.
             EventTree.MaxHeight = MainWindow.WindowInstance.ActualHeight - 218;
-            var enableSet = (MainWindow.MonitorSubsystem.State == MonitorState.Configuring ||
-                             MainWindow.MonitorSubsystem.State == MonitorState.Stopped);
+            var enableSet = (MainWindow.MonitorSubsystem.State == MonitorState.Enabled ||
+                             MainWindow.MonitorSubsystem.State == MonitorState.Disabled);
             // This refresh runs on every call, before the enabled state is set, so the tree shows
             // the subsystem's current selection even when editing is locked.
             UpdateEventStatus();
@@ -622,8 +622,8 @@ namespace Rtx64Monitor
         private void IncludeNetworkEvents_OnChecked(object sender, RoutedEventArgs e)
         {
             // Network events can only be changed while monitoring is stopped or being configured.
-            if (!(MainWindow.MonitorSubsystem.State == MonitorState.Configuring ||
-                  MainWindow.MonitorSubsystem.State == MonitorState.Stopped))
+            if (!(MainWindow.MonitorSubsystem.State == MonitorState.Enabled ||
+                  MainWindow.MonitorSubsystem.State == MonitorState.Disabled))
                 return;
             // The component is enabled only when it is currently off, so a programmatic check that
             // matches the existing state makes no subsystem call.
@@ -634,8 +634,8 @@ namespace Rtx64Monitor
         [SuppressMessage("Code Quality", "IDE0051:Remove unused private members", Justification = "<Pending>")]
         private void IncludeNetworkEvents_OnUnchecked(object sender, RoutedEventArgs e)
         {
-            if (!(MainWindow.MonitorSubsystem.State == MonitorState.Configuring ||
-                  MainWindow.MonitorSubsystem.State == MonitorState.Stopped))
+            if (!(MainWindow.MonitorSubsystem.State == MonitorState.Enabled ||
+                  MainWindow.MonitorSubsystem.State == MonitorState.Disabled))
                 return;
             if ((MainWindow.MonitorSubsystem.GetEnabledComponents() & MonitorComponent.Network) != 0)
                 MainWindow.MonitorSubsystem.EnableComponents(MonitorComponent.Network, false);

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using IntervalZero.RTX64.Monitor;
-using IntervalZero.RTX64.Monitor.Subsystem;
+using static IntervalZero.RTX64.Monitor.Subsystem;
 using RTX64Monitor.Properties;
 using TriggerKinds = IntervalZero.RTX64.Monitor.Subsystem.TriggerKinds;
 using UserControl = System.Windows.Controls.UserControl;
@@ -120,8 +120,8 @@ namespace Rtx64Monitor
                 int customEventId;
                 // Text that is not a number leaves customEventId at 0, so slot 0 is written.
                 int.TryParse(customEvent.CustomText, out customEventId);
-                TriggerEventsPage.MfCustomEventTriggers[customEventId] = TriggerKinds.MfEventTriggerDisabled;
-                CustomTriggers[customEventId] = TriggerKinds.MfEventTriggerDisabled;
+                TriggerEventsPage.MfCustomEventTriggers[customEventId] = TriggerKinds.None;
+                CustomTriggers[customEventId] = TriggerKinds.None;
                 Settings.Default.CustumEventDataList[customEventId] = "false";
 
                 //If ignore flag raised, just return               
@@ -149,8 +149,8 @@ namespace Rtx64Monitor
             {
                 int customEventId;
                 int.TryParse(customEvent.CustomText, out customEventId);
-                TriggerEventsPage.MfCustomEventTriggers[customEventId] = TriggerKinds.MfEventTriggerEnabled;
-                CustomTriggers[customEventId] = TriggerKinds.MfEventTriggerEnabled;
+                TriggerEventsPage.MfCustomEventTriggers[customEventId] = TriggerKinds.Enable;
+                CustomTriggers[customEventId] = TriggerKinds.Enable;
                 Settings.Default.CustumEventDataList[customEventId] = "true";
 
                 //If ignore flag raised, just return               
@@ -178,7 +178,7 @@ namespace Rtx64Monitor
             {
                 bool value;
                 // Text other than "true" or "false" parses as false and counts as unchecked.
-                bool.TryParse(Settings.Default.CustumEventDataList[index], out value);
+                bool.TryParse(Settings.Default.CustumEventDataList[int.Parse(Settings.Default.ShownCustomEvents[index])], out value);
                 if (value)
                     selectedEventsTrue++;
                 else
@@ -330,16 +330,13 @@ namespace Rtx64Monitor
             /*Send trigger to MF only if the "custom event" is checked (ON) */
             if (isCustomChecked)
             {
-                // The subsystem is told only when Tag holds a checked CheckBox.
-                var checkBox = Tag as CheckBox;
-                if (checkBox != null)
-                {
-                    if (checkBox.IsChecked.HasValue && checkBox.IsChecked.Value)
-                        MainWindow.MonitorSubsystem.SetTriggers(MF_EVENT_KIND.CUSTOM_EVENT, TriggerKinds.MfEventTriggerEnabled);
-                }
+                // The subsystem is told only while the page's triggers are set, as the page's own
+                // handlers do.
+                if ((MainWindow.CurrentPage as TriggerEventsPage)?.TriggerEvents == true)
+                    MainWindow.MonitorSubsystem.SetTriggers(MF_EVENT_KIND.CUSTOM_EVENT, TriggerKinds.Enable);
             }
             /*Update current radio-button*/
-            TriggerEventsPage.MfEventTriggers[(int)MF_EVENT_KIND.CUSTOM_EVENT] = TriggerKinds.MfEventTriggerEnabled;
+            TriggerEventsPage.MfEventTriggers[(int)MF_EVENT_KIND.CUSTOM_EVENT] = TriggerKinds.Enable;
             // 0 means "All user events", as read back by UpdateUserInterface.
             Settings.Default.CustomEventsRadioButton = 0;
             UpdateUserInterface();
@@ -361,15 +358,11 @@ namespace Rtx64Monitor
             /*Send trigger to MF only if the "custom event" is checked (ON) */
             if (isCustomChecked)
             {
-                var allUserEventsRB = Tag as CheckBox;
-                if (allUserEventsRB != null)
-                {
-                    if (allUserEventsRB.IsChecked.HasValue && allUserEventsRB.IsChecked.Value)
-                        MainWindow.MonitorSubsystem.SetTriggers(MF_EVENT_KIND.CUSTOM_EVENT, TriggerKinds.MfEventTriggerDisabled);
-                }
+                if ((MainWindow.CurrentPage as TriggerEventsPage)?.TriggerEvents == true)
+                    MainWindow.MonitorSubsystem.SetTriggers(MF_EVENT_KIND.CUSTOM_EVENT, TriggerKinds.None);
             }
             /*Update current radio-button*/
-            TriggerEventsPage.MfEventTriggers[(int)MF_EVENT_KIND.CUSTOM_EVENT] = TriggerKinds.MfEventTriggerDisabled;
+            TriggerEventsPage.MfEventTriggers[(int)MF_EVENT_KIND.CUSTOM_EVENT] = TriggerKinds.None;
 
 
             int checkedCustomEvents = 0;

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using IntervalZero.RTX64.Monitor;
-using IntervalZero.RTX64.Monitor.Subsystem;
+using static IntervalZero.RTX64.Monitor.Subsystem;
 using RTX64Monitor.Properties;
 using TriggerKinds = IntervalZero.RTX64.Monitor.Subsystem.TriggerKinds;
 using UserControl = System.Windows.Controls.UserControl;
@@ -63,7 +63,7 @@ namespace Rtx64Monitor
                         }
                         // The old number's trigger is always disabled. The new one is enabled only
                         // if this row is checked.
-                        TriggerEventsPage.MfCustomEventTriggers[customTextInt] = TriggerKinds.MfEventTriggerDisabled;
+                        TriggerEventsPage.MfCustomEventTriggers[customTextInt] = TriggerKinds.None;
                     }
 
                     // For non-numeric text the old number is released and nothing is added.
@@ -75,7 +75,7 @@ namespace Rtx64Monitor
                         }
                         if (IsChecked ?? false)
                         {
-                            TriggerEventsPage.MfCustomEventTriggers[customTextInt] = TriggerKinds.MfEventTriggerEnabled;
+                            TriggerEventsPage.MfCustomEventTriggers[customTextInt] = TriggerKinds.Enable;
                         }
                     }
                 }

@@ -153,7 +153,7 @@ namespace Rtx64Monitor
             // Serializes UI refreshes from every caller of this public method.
             lock (UpdateUserInterfaceLockObject)
             {
-                var configureStatus = ControlSubsystem.State == SubsystemState.Configure;
+                var configureStatus = ControlSubsystem.State == SubsystemState.Started;
                 var started = MonitorSubsystem.State == Subsystem.MonitorState.Started;
                 var enabled = (MonitorSubsystem.State == Subsystem.MonitorState.Started ||
                                MonitorSubsystem.State == Subsystem.MonitorState.Enabled);
@@ -621,7 +621,7 @@ namespace Rtx64Monitor
                         // A receive failure is reported from the worker thread, and then the loop
                         // keeps receiving.
                         MessageBox.Show(WindowInstance,
-                            $"Error receiving messagebus message.\\n{ex.Message}",
+                            $"Error receiving messagebus message.\n{ex.Message}",
                             "RTX64 Monitor Utility",
                             MessageBoxButton.OK, MessageBoxImage.Error);
                     }

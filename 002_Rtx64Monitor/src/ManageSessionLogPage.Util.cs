@@ -398,10 +398,8 @@ namespace Rtx64Monitor
             await Dispatcher.BeginInvoke((Action)(() =>
             {
 
-                // Path.Combine returns its second argument when that argument is rooted. With an
-                // absolute SessionLogFolder, as set after a file is picked, the reader is
-                // therefore given the folder itself, not the chosen file.
-                _eventLog = System.IO.Path.Combine(SessionLogFolder, $"{SessionLogFolder}");
+                // The reader is given the session file that the user picked.
+                _eventLog = SessionLogFile;
 
                 if (File.Exists(SessionOutputFile))
                 {

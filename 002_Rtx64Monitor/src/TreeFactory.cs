@@ -181,6 +181,10 @@ namespace Rtx64Monitor
                 MF_EVENT_KIND.MF_EVENT_THREAD_DPC_ENTER,
                 MF_EVENT_KIND.MF_EVENT_THREAD_DPC_EXIT
             })
+            ,new EventData("Custom Events", new[]
+            {
+                MF_EVENT_KIND.CUSTOM_EVENT
+            })
             ,new EventData("System", new[]
             {
                 MF_EVENT_KIND.MF_EVENT_THREAD_SYSTEM_HEAP_CREATE,

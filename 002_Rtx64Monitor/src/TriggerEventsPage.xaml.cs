@@ -12,7 +12,6 @@ namespace Rtx64Monitor
     using IntervalZero.RTX64;
     using IntervalZero.RTX64.Monitor;
     using RTX64Monitor.Properties;
-    using TreeViewData = Rtx64Monitor.TreeViewData;
     using TriggerKinds = IntervalZero.RTX64.Monitor.Subsystem.TriggerKinds;
     using MonitorState = IntervalZero.RTX64.Monitor.Subsystem.MonitorState;
     using SubsystemState = IntervalZero.RTX64.Control.SubsystemState;
@@ -239,7 +238,7 @@ namespace Rtx64Monitor
                     // custom events group; its check boxes are then replaced by the custom event
                     // list box.
                     if (item.Items.Count > 0 && item.Items[0] is CheckBox firstCheckBox &&
-                        (MF_EVENT_KIND) firstCheckBox.Tag == MF_EVENT_KIND.UserSystemCapabilities)
+                        (MF_EVENT_KIND) firstCheckBox.Tag == MF_EVENT_KIND.CUSTOM_EVENT)
                     {
                         CustomItem = item;
                     }
@@ -311,13 +310,12 @@ namespace Rtx64Monitor
             var renderCustomEvents = false;
             if (Settings.Default.ShownCustomEvents.Count != 0)
             {
-                // Each index of the shown custom events collection is treated as a custom event id
-                // to display.
-                for (var i = 0; i < Settings.Default.ShownCustomEvents.Count; i++)
+                // Each entry of the shown custom events collection is a custom event id to display.
+                foreach (var id in Settings.Default.ShownCustomEvents.Cast<string>().Select(int.Parse))
                 {
-                    if (!CustomEventCheckBoxes.Contains(i))
+                    if (!CustomEventCheckBoxes.Contains(id))
                     {
-                        CustomEventCheckBoxes.Add(i);
+                        CustomEventCheckBoxes.Add(id);
                     }
                 }
             }
@@ -333,13 +331,13 @@ namespace Rtx64Monitor
             }
 
             // The custom list is also rendered whenever the custom group slot holds no trigger.
-            if (MfEventTriggers[(int) MF_EVENT_KIND.UserSystemCapabilities] == TriggerKinds.None)
+            if (MfEventTriggers[(int) MF_EVENT_KIND.CUSTOM_EVENT] == TriggerKinds.None)
             {
                 renderCustomEvents = true;
             }
 
             // parsed is never set, so Selected always starts unchecked and All checked.
-            _customEventListBox.SelectedUserEvents.IsChecked = parsed & !(MfEventTriggers[(int) MF_EVENT_KIND.UserSystemCapabilities] == TriggerKinds.Enable);
+            _customEventListBox.SelectedUserEvents.IsChecked = parsed & !(MfEventTriggers[(int) MF_EVENT_KIND.CUSTOM_EVENT] == TriggerKinds.Enable);
             _customEventListBox.AllUserEvents.IsChecked = !_customEventListBox.SelectedUserEvents.IsChecked;
             _customEventListBox.CustomEventList.Items.Clear();
 
@@ -489,10 +487,10 @@ namespace Rtx64Monitor
             }
             else
             {
-                MfEventTriggers[12] = TriggerKinds.Enable;
+                MfEventTriggers[(int)MF_EVENT_KIND.CUSTOM_EVENT] = TriggerKinds.Enable;
                 if (TriggerEvents)
                 {
-                    MainWindow.MonitorSubsystem.SetTriggers(MF_EVENT_KIND.UserSystemCapabilities,
+                    MainWindow.MonitorSubsystem.SetTriggers(MF_EVENT_KIND.CUSTOM_EVENT,
                         TriggerKinds.Enable);
                 }
             }
@@ -538,10 +536,10 @@ namespace Rtx64Monitor
 
             // Unchecking always clears the custom group slot, even after the individual listed
             // events are unchecked.
-            MfEventTriggers[12] = TriggerKinds.None;
+            MfEventTriggers[(int)MF_EVENT_KIND.CUSTOM_EVENT] = TriggerKinds.None;
             if (TriggerEvents)
             {
-                MainWindow.MonitorSubsystem.SetTriggers(MF_EVENT_KIND.UserSystemCapabilities,
+                MainWindow.MonitorSubsystem.SetTriggers(MF_EVENT_KIND.CUSTOM_EVENT,
                     TriggerKinds.None);
             }
 
@@ -1159,7 +1157,7 @@ namespace Rtx64Monitor
 
             var state = MainWindow.MonitorSubsystem.State;
             // The tree stays editable only while monitoring is not running.
-            TreeViewEnable = state != MonitorState.Running;
+            TreeViewEnable = state != MonitorState.Started;
             InvalidateVisual();
         }
 
@@ -1334,7 +1332,7 @@ namespace Rtx64Monitor
                 e.CanExecute = false;
             }
 
-            if (monitorState == MonitorState.Running)
+            if (monitorState == MonitorState.Started)
             {
                 e.CanExecute = false;
             }
@@ -1368,7 +1366,7 @@ namespace Rtx64Monitor
             // The pending change is consumed now, so the button stays disabled until another check
             // box changes even if the user declines below.
             TreeViewChanged = false;
-            if (MainWindow.MonitorSubsystem.State == MonitorState.Stopped)
+            if (MainWindow.MonitorSubsystem.State == MonitorState.Disabled)
             {
                 var result = MessageBox.Show(MainWindow.WindowInstance,
                                              "Monitoring is disabled.\r\nEnabling monitoring may cause some non-determinism."
@@ -1410,13 +1408,13 @@ namespace Rtx64Monitor
             {
                 if ((custom.HasValue && custom.Value) || (CustomItem.Header is CheckBox checkBoxItem && checkBoxItem.IsChecked.HasValue && checkBoxItem.IsChecked.Value))
                 {
-                    // Index 12 is the slot used for the custom events group in this array, the
-                    // same one the custom header handlers write.
-                    MfEventTriggers[12] = TriggerKinds.Enable;
+                    // The custom events slot of this array is the one the custom header handlers
+                    // write too.
+                    MfEventTriggers[(int)MF_EVENT_KIND.CUSTOM_EVENT] = TriggerKinds.Enable;
                 }
                 else
                 {
-                    MfEventTriggers[12] = TriggerKinds.None;
+                    MfEventTriggers[(int)MF_EVENT_KIND.CUSTOM_EVENT] = TriggerKinds.None;
                 }
             }
 

@@ -53,7 +53,7 @@ namespace Rtx64Monitor
         {
             // Without a running control subsystem no trigger data is read, and the warning is
             // shown in its place.
-            bool isControlRunning = MainWindow.ControlSubsystem.State == SubsystemState.Start;
+            bool isControlRunning = MainWindow.ControlSubsystem.State == SubsystemState.Started;
           
             // Makes WPF ask CanExecute again, so the buttons follow the new subsystem state.
             RTX64Monitor.Extensions.InvalidateRoutedCommands();
@@ -118,14 +118,14 @@ namespace Rtx64Monitor
                 case "start":
                     switch (state)
                     {
-                        case MonitorSubsystem.MonitorState.Stop:
-                        case MonitorSubsystem.MonitorState.Pause:
+                        case MonitorSubsystem.MonitorState.Enabled:
+                        case MonitorSubsystem.MonitorState.Paused:
                             e.CanExecute = true;
                             break;
                         // Starting from Disable first enables monitoring, which needs the control
                         // subsystem to be running.
-                        case MonitorSubsystem.MonitorState.Disable:
-                            e.CanExecute = MainWindow.ControlSubsystem.State == SubsystemState.Start;
+                        case MonitorSubsystem.MonitorState.Disabled:
+                            e.CanExecute = MainWindow.ControlSubsystem.State == SubsystemState.Started;
                             break;
                         default:
                             e.CanExecute = false;
@@ -135,13 +135,13 @@ namespace Rtx64Monitor
                     break;
                 case "stop":
                     e.CanExecute =
-                        state == MonitorSubsystem.MonitorState.Pause
+                        state == MonitorSubsystem.MonitorState.Paused
                         ||
-                        state == MonitorSubsystem.MonitorState.Start;
+                        state == MonitorSubsystem.MonitorState.Started;
 
                     break;
                 case "pause":
-                    e.CanExecute = state == MonitorSubsystem.MonitorState.Start;
+                    e.CanExecute = state == MonitorSubsystem.MonitorState.Started;
                     break;
                 default:
                     e.CanExecute = false;
@@ -172,7 +172,7 @@ namespace Rtx64Monitor
                     switch (parameter)
                     {
                         case "start":
-                            if (state == MonitorSubsystem.MonitorState.Disable)
+                            if (state == MonitorSubsystem.MonitorState.Disabled)
                             {
                                 // The prompt and enabling run on the UI thread because MessageBox
                                 // needs it. Invoke blocks this task until the user answers.
@@ -218,7 +218,7 @@ namespace Rtx64Monitor
                             {
                                 // Start on a paused monitor resumes it, so the events already
                                 // gathered are kept.
-                                if (state == MonitorSubsystem.MonitorState.Pause)
+                                if (state == MonitorSubsystem.MonitorState.Paused)
                                 {
                                     MainWindow.MonitorSubsystem.Resume();
                                 }

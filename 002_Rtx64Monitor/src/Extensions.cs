@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Threading;
+
+namespace RTX64Monitor
+{
+    /// <summary>
+    /// Helpers of the monitor's and the control panel's pages and commands.
+    /// </summary>
+    public static class Extensions
+    {
+        private static readonly object RunningLock = new object();
+
+        /// <summary>
+        /// The commands whose work is running, each with the parameter it was started with.
+        /// </summary>
+        private static readonly HashSet<Tuple<ICommand, object>> RunningCommands = new HashSet<Tuple<ICommand, object>>();
+
+        /// <summary>
+        /// Makes WPF ask every command's CanExecute again.
+        /// </summary>
+        public static void InvalidateRoutedCommands()
+        {
+            CommandManager.InvalidateRequerySuggested();
+        }
+
+        /// <summary>
+        /// True while the command's work runs for any parameter.
+        /// </summary>
+        public static bool IsRunning(this ICommand command)
+        {
+            lock (RunningLock)
+            {
+                return RunningCommands.Any(running => running.Item1 == command);
+            }
+        }
+
+        public static void SetIsRunning(this ICommand command, bool isRunning, object parameter = null)
+        {
+            lock (RunningLock)
+            {
+                var key = Tuple.Create(command, parameter);
+                if (isRunning)
+                {
+                    RunningCommands.Add(key);
+                }
+                else
+                {
+                    RunningCommands.Remove(key);
+                }
+            }
+            Dispatcher.CurrentDispatcher.BeginInvoke(new Action(InvalidateRoutedCommands));
+        }
+
+        /// <summary>
+        /// Calls the object's public method of that name, which takes no argument, if it has one.
+        /// </summary>
+        public static void ExecuteMethod(this object target, string methodName)
+        {
+            target.GetType().GetMethod(methodName, Type.EmptyTypes)?.Invoke(target, null);
+        }
+
+        /// <summary>
+        /// Sets the element's property on the element's own thread.
+        /// </summary>
+        public static void SafeSetProperty(this DispatcherObject element, string propertyName, object value)
+        {
+            Action set = () => element.GetType().GetProperty(propertyName).SetValue(element, value);
+            if (element.CheckAccess())
+            {
+                set();
+            }
+            else
+            {
+                element.Dispatcher.Invoke(set);
+            }
+        }
+
+        /// <summary>
+        /// Shows the end of the text, such as a path's file name, when it does not fit.
+        /// </summary>
+        public static void SetRightJustified(this TextBox textBox)
+        {
+            textBox.CaretIndex = textBox.Text.Length;
+            textBox.ScrollToHorizontalOffset(double.MaxValue);
+        }
+    }
+}
