@@ -38,6 +38,11 @@ namespace RegistryMonitor
             _timer = null;
         }
 
+        public void Dispose()
+        {
+            Stop();
+        }
+
         private void Poll()
         {
             try

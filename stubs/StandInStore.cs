@@ -12,9 +12,20 @@ namespace IntervalZero.RTX64
     {
         internal const string KeyPath = @"SYSTEM\CurrentControlSet\Control\RTX64";
 
+        /// <summary>
+        /// A name may hold subkeys, as in "Network0\Interfaces\eth0\Mtu".
+        /// </summary>
+        private static string Split(ref string name)
+        {
+            int split = name.LastIndexOf('\\');
+            string path = split < 0 ? KeyPath : KeyPath + "\\" + name.Substring(0, split);
+            name = name.Substring(split + 1);
+            return path;
+        }
+
         internal static T Get<T>(string name, T defaultValue)
         {
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(KeyPath))
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Split(ref name)))
             {
                 object value = key?.GetValue(name);
                 if (value == null)
@@ -33,7 +44,7 @@ namespace IntervalZero.RTX64
 
         internal static void Set<T>(string name, T value)
         {
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(KeyPath))
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Split(ref name)))
             {
                 if (value is string[] strings)
                 {
@@ -52,10 +63,26 @@ namespace IntervalZero.RTX64
 
         internal static void Delete(string name)
         {
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(KeyPath))
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Split(ref name)))
             {
                 key.DeleteValue(name, false);
             }
+        }
+
+        /// <summary>
+        /// The names of the subkeys under a subkey, such as the interfaces of a stack.
+        /// </summary>
+        internal static string[] SubKeys(string path)
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(KeyPath + "\\" + path))
+            {
+                return key?.GetSubKeyNames() ?? new string[0];
+            }
+        }
+
+        internal static void DeleteSubKey(string path)
+        {
+            Registry.LocalMachine.DeleteSubKeyTree(KeyPath + "\\" + path, false);
         }
 
         /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Markup;
 using System.Windows.Threading;
 
 namespace RTX64Monitor
@@ -25,6 +26,18 @@ namespace RTX64Monitor
         public static void InvalidateRoutedCommands()
         {
             CommandManager.InvalidateRequerySuggested();
+        }
+
+        /// <summary>
+        /// Marks every command as no longer running, as after an error that ended their work.
+        /// </summary>
+        public static void ClearRoutedCommands()
+        {
+            lock (RunningLock)
+            {
+                RunningCommands.Clear();
+            }
+            InvalidateRoutedCommands();
         }
 
         /// <summary>
@@ -77,6 +90,14 @@ namespace RTX64Monitor
             {
                 element.Dispatcher.Invoke(set);
             }
+        }
+
+        /// <summary>
+        /// A copy of a user interface element, made through its XAML.
+        /// </summary>
+        public static object XamlClone(this object element)
+        {
+            return XamlReader.Parse(XamlWriter.Save(element));
         }
 
         /// <summary>

@@ -5,9 +5,9 @@ using System.Text;
 namespace Rtx64Monitor
 {
     /// <summary>
-    /// The Windows functions that the monitor calls.
+    /// The Windows functions that the monitor calls; the control panel adds its own.
     /// </summary>
-    internal static class NativeMethods
+    internal static partial class NativeMethods
     {
         internal delegate bool EnumThreadDelegate(IntPtr hWnd, IntPtr lParam);
 

@@ -1,5 +1,5 @@
 using System;
-using IntervalZero.RTX64.Config.Product;
+using static IntervalZero.RTX64.Config.Product;
 
 namespace Rtx64ControlPanel
 {

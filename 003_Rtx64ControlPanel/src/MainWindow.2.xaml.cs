@@ -137,6 +137,11 @@ namespace Rtx64ControlPanel
         /// <summary>
         ///     Advances the focus.
         /// </summary>
+        /// <summary>
+        /// The main window that the commands are bound to.
+        /// </summary>
+        public static MainWindow This => RoutedCommands.BoundWindow;
+
         public static void AdvanceFocus()
         {
             // Does nothing until BoundWindow has been set. Otherwise it moves focus to the first

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using System.Windows;
 using System.Windows.Input;
-using Rtx64ControlPanel.ConfigTool;
 using IntervalZero.RTX64.Config;
 using IntervalZero.RTX64.Control;
 using IntervalZero.RTX64.RTAPI.Diagnostics;
@@ -21,20 +20,8 @@ namespace Rtx64ControlPanel
 
     public static partial class RoutedCommands
         {
-            public static RoutedUICommand SetNetworkInterfaceGatewayCmd = new RoutedUICommand("", "SetNetworkInterfaceGatewayCmd", typeof(MainWindow));
-            public static RoutedUICommand SetNetworkInterfaceMtuCmd = new RoutedUICommand("", "SetNetworkInterfaceMtuCmd", typeof(MainWindow));
-            public static RoutedUICommand SetNetworkInterfaceNetMaskCmd = new RoutedUICommand("", "SetNetworkInterfaceNetMaskCmd", typeof(MainWindow));
-            public static RoutedUICommand SetNetworkInterfaceInterruptIdealProcessorCmd = new RoutedUICommand("", "SetNetworkInterfaceInterruptIdealProcessorCmd", typeof(MainWindow));
-            public static RoutedUICommand SetNetworkInterfaceInterruptPriorityCmd = new RoutedUICommand("", "SetNetworkInterfaceInterruptPriorityCmd", typeof(MainWindow));
-            public static RoutedUICommand SetNetworkInterfaceInterrupTypeCmd = new RoutedUICommand("", "SetNetworkInterfaceInterrupTypeCmd", typeof(MainWindow));
-            public static RoutedUICommand SetNetworkInterfaceIpV4AddressCmd = new RoutedUICommand("", "SetNetworkInterfaceIpV4AddressCmd", typeof(MainWindow));
-            public static RoutedUICommand SetNetworkInterfaceIpV6AddressCmd = new RoutedUICommand("", "SetNetworkInterfaceIpV6AddressCmd", typeof(MainWindow));
-            public static RoutedUICommand SetNetworkInterfaceIpv6PrefixCmd = new RoutedUICommand("", "SetNetworkInterfaceIpv6PrefixCmd", typeof(MainWindow));
-            public static RoutedUICommand SetNetworkInterfaceLinkStatusCmd = new RoutedUICommand("", "SetNetworkInterfaceLinkStatusCmd", typeof(MainWindow));
-            public static RoutedUICommand SetNetworkInterfaceLinkStatusPriorityCmd = new RoutedUICommand("", "SetNetworkInterfaceLinkStatusPriorityCmd", typeof(MainWindow));
 
 
-            public static RoutedUICommand RestartSubsystemViaDialog = new RoutedUICommand("", "RestartSubsystem", typeof(MainWindow));
 
             public static void  RestartSubsystem_Executed(object sender, ExecutedRoutedEventArgs e)
             {
@@ -42,7 +29,7 @@ namespace Rtx64ControlPanel
                 e.Handled = true;
 
                 // A restart is refused while the subsystem is up and the debugger is running.
-                if (RoutedCommands.ControlSubsystem.StateEx == SubsystemState.Up && IsDebuggerRunning())
+                if (RoutedCommands.ControlSubsystem.StateEx == SubsystemState.Started && IsDebuggerRunning())
                 {
                     Error.DisplayError("The RTX64 Subsystem cannot be restarted while the RTX64 Debugger is running.  Please end the debugging session before restarting the subsystem.");
                     return;
@@ -67,7 +54,7 @@ namespace Rtx64ControlPanel
                 }
 
                 /* if the subsystem is running, figure outthe run state on this/and other systems so we can inform the user */
-                if (RoutedCommands.ControlSubsystem.StateEx == SubsystemState.Up)
+                if (RoutedCommands.ControlSubsystem.StateEx == SubsystemState.Started)
                 {
                     List<RTProcess> processesToStop;
                     List<Process> windowsProcesses;
@@ -249,11 +236,11 @@ namespace Rtx64ControlPanel
                                 try
                                 {
 
-                                    if (starting && (RoutedCommands.ControlSubsystem.StateEx != SubsystemState.Up))
+                                    if (starting && (RoutedCommands.ControlSubsystem.StateEx != SubsystemState.Started))
                                     {
                                         RoutedCommands.ControlSubsystem.Start();
                                     }
-                                    else if (!starting && (RoutedCommands.ControlSubsystem.StateEx != SubsystemState.Down))
+                                    else if (!starting && (RoutedCommands.ControlSubsystem.StateEx != SubsystemState.Stopped))
                                     {
                                         RoutedCommands.ControlSubsystem.Stop();
                                     }

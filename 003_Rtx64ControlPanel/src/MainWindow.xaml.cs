@@ -9,7 +9,6 @@ using System.ComponentModel;
 using IntervalZero.RTX64.Control;
 using IntervalZero.RTX64.Config;
 using IntervalZero.RTX64.Utility;
-using static Rtx64ControlPanel.Diagnostics;
 
 
 namespace Rtx64ControlPanel
@@ -43,7 +42,7 @@ namespace Rtx64ControlPanel
             {
                 // A stop request never starts the subsystem. A start request triggers a subsystem
                 // start only when the subsystem is not already running.
-                if (ControlSubsystem.StateEx != SubsystemState.Running)
+                if (ControlSubsystem.StateEx != SubsystemState.Started)
                 {
                     // This flag, together with stackstart, is passed to StackWorkerData so the
                     // worker knows it must wait for the subsystem before touching the stack.
@@ -134,7 +133,7 @@ namespace Rtx64ControlPanel
                                 while (ERRORStartingSubSystem == false)
                                 {
                                     Thread.Sleep(200);
-                                    if (ControlSubsystem.StateEx == SubsystemState.Running)
+                                    if (ControlSubsystem.StateEx == SubsystemState.Started)
                                     {
                                         break;
                                     }
@@ -315,7 +314,7 @@ namespace Rtx64ControlPanel
             }
 
             bool startsubsystem = string.IsNullOrEmpty(e.Parameter?.ToString());
-            bool subsysisrunning = (ControlSubsystem.StateEx == SubsystemState.Running);
+            bool subsysisrunning = (ControlSubsystem.StateEx == SubsystemState.Started);
 
             // Can execute on Start if subsystem is not running
             // Can execute on Stop if subsystem is running

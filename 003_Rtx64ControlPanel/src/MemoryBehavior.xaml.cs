@@ -27,6 +27,7 @@ namespace Rtx64ControlPanel
       /// </summary>
       public MemoryBehavior()
       {
+         InitializeComponent();
       }
 
       /// <summary>

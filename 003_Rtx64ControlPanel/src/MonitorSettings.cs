@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
+using IntervalZero.RTX64;
 using IntervalZero.RTX64.Monitor;
 using Microsoft.Win32;
 
@@ -76,7 +77,7 @@ namespace Rtx64ControlPanel
             {
                 MonitoringStatusLabel.IsEnabled = RoutedCommands.MonitorEnableCmd.CanExecute(null, this);
                 MonitoringStatusLabel.Visibility = RoutedCommands.ControlSubsystem.State ==
-                                                   IntervalZero.RTX64.Control.SubsystemState.SubsystemStarted
+                                                   IntervalZero.RTX64.Control.SubsystemState.Started
                                                        ? Visibility.Visible
                                                        : Visibility.Hidden;
                 EnableTracing.IsEnabled = RoutedCommands.MonitorEnableCmd.CanExecute(null, this);
@@ -98,7 +99,7 @@ namespace Rtx64ControlPanel
                 Subsystem.MonitorComponent enabledMonitorComponents =
                     RoutedCommands.MonitorSubsystem.GetEnabledComponents(true);
                 IncludeNetworkEvents.IsChecked =
-                    ((long) enabledMonitorComponents & (long) Subsystem.MonitorComponent.NetworkEvents) !=
+                    ((long) enabledMonitorComponents & (long) Subsystem.MonitorComponent.Network) !=
                     0;
 
             });
@@ -170,7 +171,7 @@ namespace Rtx64ControlPanel
             // Set Monitoring Events
             Subsystem.MonitorComponent enabledMonitorComponents = RoutedCommands.MonitorSubsystem.GetEnabledComponents(true);
             // The network checkbox reflects a single bit of the enabled-components mask.
-            IncludeNetworkEvents.IsChecked = ((long)enabledMonitorComponents & (long)Subsystem.MonitorComponent.NetworkEvents) != 0;
+            IncludeNetworkEvents.IsChecked = ((long)enabledMonitorComponents & (long)Subsystem.MonitorComponent.Network) != 0;
             // The handlers are attached only after IsChecked has been set, so the initial state
             // does not send a toggle command back to the subsystem.
             IncludeNetworkEvents.Checked += IncludeNetworkEventsOnChecked;
@@ -190,7 +191,7 @@ namespace Rtx64ControlPanel
             var enabledMonitorComponents = RoutedCommands.MonitorSubsystem.GetEnabledComponents(true);
             // Only the NetworkEvents bit is cleared. Every other enabled component stays as the
             // subsystem reported it.
-            enabledMonitorComponents  &= ~Subsystem.MonitorComponent.NetworkEvents;
+            enabledMonitorComponents  &= ~Subsystem.MonitorComponent.Network;
             // The whole mask is passed as an int, so the command sets the complete component set
             // rather than a single delta.
             RoutedCommands.ToggleMonitoringComponentCmd.Execute((int)enabledMonitorComponents, RoutedCommands.BoundWindow);
@@ -201,7 +202,7 @@ namespace Rtx64ControlPanel
             // Set Monitoring Events
             var enabledMonitorComponents = RoutedCommands.MonitorSubsystem.GetEnabledComponents(true);
             // Only the NetworkEvents bit is set; the other components are kept.
-            enabledMonitorComponents |= Subsystem.MonitorComponent.NetworkEvents;
+            enabledMonitorComponents |= Subsystem.MonitorComponent.Network;
             RoutedCommands.ToggleMonitoringComponentCmd.Execute((int)enabledMonitorComponents, RoutedCommands.BoundWindow);
         }
 
@@ -232,11 +233,11 @@ namespace Rtx64ControlPanel
         {
             // ReSharper disable once VariableCanBeNotNullable
             var monitorState = RoutedCommands.MonitorSubsystem.State;
-            var isStarted = monitorState == Subsystem.MonitorState.MonitorStarted;
-            var isPaused = monitorState == Subsystem.MonitorState.MonitorPaused;
+            var isStarted = monitorState == Subsystem.MonitorState.Started;
+            var isPaused = monitorState == Subsystem.MonitorState.Paused;
             // MonitorStarted counts as enabled too, but "Started" is tested first, so "Enabled" is
             // shown only for MonitorEnabled.
-            var isEnableded = monitorState == Subsystem.MonitorState.MonitorStarted || monitorState == Subsystem.MonitorState.MonitorEnabled;
+            var isEnableded = monitorState == Subsystem.MonitorState.Started || monitorState == Subsystem.MonitorState.Enabled;
 
             // The registry event can arrive off the UI thread. In that case the label is updated
             // through a synchronous Dispatcher.Invoke instead of directly.
@@ -320,7 +321,7 @@ namespace Rtx64ControlPanel
                                                   Header = new SortableCheckBox {Content = "Custom Events"},
                                                   ItemsSource = new[]
                                                                     {
-                                                                        new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_STANDARD}
+                                                                        new SortableCheckBox {Tag = MF_EVENT_KIND.CUSTOM_EVENT}
                                                                     }
                                               
                                               },
@@ -358,7 +359,7 @@ namespace Rtx64ControlPanel
                                                   Header = new SortableCheckBox {Content = "Exceptions"},
                                                   ItemsSource = new[]
                                                                     {
-                                                                        new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_EXCEPTION},
+                                                                        new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_EXCEPTION},
                                                                         new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_SEH_EXCEPTION},
                                                                         new SortableCheckBox
                                                                             {Tag = MF_EVENT_KIND.MF_EVENT_KIND_EXCEPTION_USER}
@@ -453,13 +454,13 @@ namespace Rtx64ControlPanel
                                                   Header = new SortableCheckBox {Content = "Memory"},
                                                   ItemsSource = new[]
                                                                     {
-                                                                        new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEMORY_ALLOC},
+                                                                        new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_THREAD_MEMORY_ALLOCATE},
                                                                         new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEMORY_ALLOC_CONTIG},
                                                                         new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEMORY_ALLOC_CONTIG_MAX},
                                                                         new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEMORY_ALLOC_CONTIG_SPEC},
                                                                         new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEMORY_ALLOC_PARTITION},
                                                                         new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEMORY_ALLOC_POOL},
-                                                                        new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEMORY_FREE},
+                                                                        new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_THREAD_MEMORY_DEALLOCATE},
                                                                         new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEMORY_FREE_CONTIG},
                                                                         new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEMORY_FREE_PARTITION},
                                                                         new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_MEMORY_FREE_POOL},
@@ -486,10 +487,10 @@ namespace Rtx64ControlPanel
                                                   Header = new SortableCheckBox {Content = "Mutexes"},
                                                   ItemsSource = new[]
                                                                     {
-                                                                        new SortableCheckBox{Tag = MF_EVENT_KIND.MF_EVENT_KIND_MUTEX_CLOSE},
-                                                                        new SortableCheckBox{Tag = MF_EVENT_KIND.MF_EVENT_KIND_MUTEX_CREATE},
-                                                                        new SortableCheckBox{Tag = MF_EVENT_KIND.MF_EVENT_KIND_MUTEX_LOCK},
-                                                                        new SortableCheckBox{Tag = MF_EVENT_KIND.MF_EVENT_KIND_MUTEX_UNLOCK}
+                                                                        new SortableCheckBox{Tag = MF_EVENT_KIND.MF_EVENT_THREAD_MUTEX_DELETED},
+                                                                        new SortableCheckBox{Tag = MF_EVENT_KIND.MF_EVENT_THREAD_MUTEX_CREATE},
+                                                                        new SortableCheckBox{Tag = MF_EVENT_KIND.MF_EVENT_THREAD_MUTEX_ACQUIRE},
+                                                                        new SortableCheckBox{Tag = MF_EVENT_KIND.MF_EVENT_THREAD_MUTEX_RELEASE}
                                                                     }
                                                   
                                               },
@@ -501,11 +502,11 @@ namespace Rtx64ControlPanel
                                                                         new SortableCheckBox
                                                                             {Tag = MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_CLOSE},
                                                                         new SortableCheckBox
-                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_COMPLETE},
+                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_PROCESS_EXITING},
                                                                         new SortableCheckBox
-                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_CREATE},
+                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_PROCESS_CREATED},
                                                                         new SortableCheckBox
-                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_PAGE_FAULT}
+                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_PAGE_FAULT}
                                                                     }
                                                   
                                               },
@@ -517,15 +518,15 @@ namespace Rtx64ControlPanel
                                                                         new SortableCheckBox
                                                                             {Tag = MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_THREAD_SELF_DELETE},
                                                                         new SortableCheckBox
-                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_KIND_PROCESS_THREAD_TERMINATING},
+                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_THREAD_TERMINATING},
                                                                         new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_CLOSE},
                                                                         new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_CONTINUE},
-                                                                        new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_CREATE},
-                                                                        new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_DELETE},
+                                                                        new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_THREAD_CREATED},
+                                                                        new SortableCheckBox {Tag = MF_EVENT_KIND.MF_EVENT_THREAD_TERMINATED},
                                                                         new SortableCheckBox
                                                                             {Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_MAP_HEAP},
                                                                         new SortableCheckBox
-                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_PRIO_SET},
+                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_THREAD_PRIORITY_CHANGED},
                                                                         new SortableCheckBox
                                                                             {Tag = MF_EVENT_KIND.MF_EVENT_KIND_THREAD_READY},
                                                                         new SortableCheckBox
@@ -549,11 +550,11 @@ namespace Rtx64ControlPanel
                                                                         new SortableCheckBox
                                                                             {Tag = MF_EVENT_KIND.MF_EVENT_KIND_SEMAPHORE_CLOSE},
                                                                         new SortableCheckBox
-                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_KIND_SEMAPHORE_CREATE},
+                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_THREAD_SEMAPHORE_CREATE},
                                                                         new SortableCheckBox
-                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_KIND_SEMAPHORE_DECREMENT},
+                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_THREAD_SEMAPHORE_READ},
                                                                         new SortableCheckBox
-                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_KIND_SEMAPHORE_INCREMENT}
+                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_THREAD_SEMAPHORE_RELEASE}
                                                                     }
                                                   
                                               },
@@ -595,7 +596,7 @@ namespace Rtx64ControlPanel
                                                                         new SortableCheckBox
                                                                             {Tag = MF_EVENT_KIND.MF_EVENT_KIND_TIMER_FIRE},
                                                                         new SortableCheckBox
-                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_KIND_TIMER_CREATE},
+                                                                            {Tag = MF_EVENT_KIND.MF_EVENT_THREAD_TIMER_CREATE},
                                                                         new SortableCheckBox
                                                                             {Tag = MF_EVENT_KIND.MF_EVENT_KIND_TIMER_SET}
                                                                     }

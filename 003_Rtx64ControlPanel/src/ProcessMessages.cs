@@ -5,7 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using IntervalZero.RTX64.Utility.Utility;
+using static IntervalZero.RTX64.Utility.Utility;
 
 namespace Rtx64ControlPanel
 {

@@ -205,18 +205,7 @@ namespace Rtx64ControlPanel
         /// <summary>
         /// List of the names of the processes to hide in the CPU Utilization graph.
         /// </summary>
-        private static string[] HiddenProcess = // Add the process you want to hide in this array.
-        {
-            "System",
-            "Idle",
-            "Rtx64Service",
-            "csrss",
-            "PresentationFontCache",
-            "ServiceHub.RoslynCodeAnalysisService32",
-            "svchost",
-            "ALUSB",
-            "IntervalZero.Rtx64.Analyzer"
-        };
+        private static string[] HiddenProcess;
 
         internal static bool _rtNalIsRunning = false;
         public static readonly RoutedCommand   StartSubsystemCmd;

@@ -8,10 +8,6 @@ using System.ComponentModel;
 using System.IO;
 using IntervalZero.RTX64.Monitor;
 using IntervalZero.RTX64.Config;
-using RtUtilityCLRInterop;
-using IntervalZero.RTX64.Kernel;
-using IntervalZero.RTX64.Util;
-using IntervalZero.RTX64.Message.ManagedWrapper;
 
 namespace Rtx64ControlPanel
 {

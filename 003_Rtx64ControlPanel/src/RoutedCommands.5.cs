@@ -1,8 +1,5 @@
-using IZ.WPF;
-using RennoLix.Common.NET;
-using RennoLix.RTX64.Config;
-using RennoLix.RTX64.Utility;
-using Microsoft.Expression.Interactivity.Layout;
+using IntervalZero.RTX64.Config;
+using IntervalZero.RTX64.Utility;
 using System;
 using System.ComponentModel;
 using System.ServiceProcess;

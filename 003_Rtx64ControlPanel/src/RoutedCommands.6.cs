@@ -10,7 +10,6 @@ using System.Xaml;
 using IntervalZero.RTX64;
 using IntervalZero.RTX64.Config;
 using IntervalZero.RTX64.Control;
-using IntervalZero.RTX64.MessageBus;
 using IntervalZero.RTX64.Monitor;
 
 namespace Rtx64ControlPanel
@@ -26,12 +25,11 @@ namespace Rtx64ControlPanel
         /// </summary>
         #region ResetStateCmd
 
-        public static readonly RoutedCommand ResetCommand = new RoutedCommand();
 
         
         static CommandBinding ResetCommandBinding()
         {
-            var b = new CommandBinding( ResetCommand);
+            var b = new CommandBinding( ResetPageDefaultsCmd);
             b.CanExecute += ( sender,  e) =>
             {
                 // Reset stays disabled while it is already running, while the user lacks rights,
@@ -340,9 +338,8 @@ namespace Rtx64ControlPanel
         /// Implement the Restart stack command
         /// </summary>
         #region RestartStackCmd
-        public static readonly RoutedCommand RestartStackCmd = new RoutedCommand();
         
-        static CommandBinding RestartStackCmdBinding()
+        static CommandBinding CreateRestartStackCmdBinding()
         {
             var b = new CommandBinding( RestartStackCmd);
             b.CanExecute += (sender,  e) =>
@@ -449,7 +446,7 @@ namespace Rtx64ControlPanel
                 var waitforsubsystem = false;
                 // The stack can only start once the subsystem is Available. Otherwise the
                 // subsystem is started first, and the worker polls it until it is ready.
-                if (ControlSubsystem.StateEx != SubsystemState.Available)
+                if (ControlSubsystem.StateEx != SubsystemState.Started)
                 {
                     waitforsubsystem = true;
                     // Starting the subsystem is routed through its own command, using the same
@@ -472,7 +469,7 @@ namespace Rtx64ControlPanel
                             // Waits with no timeout, checking every 200 ms, until the subsystem
                             // becomes Available.
                             Thread.Sleep(200);
-                        } while (ControlSubsystem.StateEx != SubsystemState.Available);
+                        } while (ControlSubsystem.StateEx != SubsystemState.Started);
 
                         /* No need to monitor progress anymore */
                         if (subsystemProgressWorker.IsBusy)
@@ -679,7 +676,7 @@ namespace Rtx64ControlPanel
 
                 /* Kickoff progress bar. If the subsystem is started the work displaying
                  * the progress is done in a background thread */
-                if (ControlSubsystem.StateEx == SubsystemState.Available)
+                if (ControlSubsystem.StateEx == SubsystemState.Started)
                 {
                     // With the subsystem already up there is no service monitor, so the bar simply
                     // shows a fixed 50 percent while the stack restarts.
@@ -705,11 +702,10 @@ namespace Rtx64ControlPanel
         /// Implement the Restart computer command
         /// </summary>
         #region RestartComputerCmd
-        public static readonly RoutedCommand RestartComputerCmd = new RoutedCommand();
 
         
 
-        static CommandBinding RestartComputerCmdBinding()
+        static CommandBinding CreateRestartComputerCmdBinding()
         {
             var b = new CommandBinding( RestartComputerCmd);
             b.CanExecute += ( sender,  e) =>

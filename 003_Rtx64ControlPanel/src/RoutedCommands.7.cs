@@ -12,34 +12,15 @@ using System.Threading;
 using System.Runtime.InteropServices;
 using IntervalZero.RTX64.Config;
 using IntervalZero.RTX64.Control;
-using IntervalZero.RTX64.Security.Product;
-using IntervalZero.RTX64.TCPIP.Stack;
-using IntervalZero.RTX64.Monitor.Monitor;
-using IntervalZero.RTX64.Monitor.Subsystem;
+using static IntervalZero.RTX64.Monitor.Subsystem;
 using IntervalZero.RTX64.Monitor;
 
 namespace Rtx64ControlPanel
 {
     public static partial class RoutedCommands
     {
-        // TCP Stack communication
-        [StructLayoutAttribute(LayoutKind.Sequential)]
-        public struct TcpStackControl
-        {
-            public int isStackInitialized;
-            public int ShutDownFlag;
-            public int nAttachedProcesses;
-        };
 
         #region Sub-system Commands
-        public static readonly RoutedUICommand StartStopSubsystemCmd = new RoutedUICommand(
-           "Start/stop RTX64 Subsystem",                            //(Desc)
-           "StartStopSubsystemCmd",                                 //(Name)
-           typeof(RoutedCommands),                                  //(OwnerType)
-           new InputGestureCollection() {                           //(InputGestures)
-               new KeyGesture(Key.S, ModifierKeys.Control | ModifierKeys.Alt) }
-       );
-        private static readonly AutoResetEvent AllowClose = new AutoResetEvent(false);
 
         private static void StartStopSubsystemCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
@@ -60,7 +41,6 @@ namespace Rtx64ControlPanel
             }
         }
 
-        public static bool ERRORStartingSubSystem;
 
         /// <summary>
         /// Stops and/or starts the RTX64 SubSystem.
@@ -289,7 +269,6 @@ namespace Rtx64ControlPanel
 
         #region Exception Behavior
 
-        public static RoutedCommand SetStopOnFirstExceptionCmd = new RoutedCommand();
         private static void SetStopOn1stExceptionCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
             if (Extensions.IsRunning(e.Command) || !Security.CanCommandExecute)
@@ -344,7 +323,6 @@ namespace Rtx64ControlPanel
 
         #region Freeze Faulting Process
 
-        public static readonly RoutedCommand SetFreezeFaultingProcessCmd = new RoutedCommand();
 
         private static void SetFreezeFaultingProcessCmdCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
@@ -403,7 +381,6 @@ namespace Rtx64ControlPanel
 
         #region Use Structured Exception Handling
 
-        public static readonly RoutedCommand SetUseStructuredExceptionHandlingCmd = new RoutedCommand();
 
         private static void SetUseStructuredExceptionHandlingCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
@@ -449,7 +426,6 @@ namespace Rtx64ControlPanel
 
         #region Watchdog Timeout
 
-        public static readonly RoutedCommand SetWatchdogTimeoutCmd = new RoutedCommand();
 
         private static void SetWatchdogTimeoutCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
@@ -503,7 +479,6 @@ namespace Rtx64ControlPanel
 
         #region Windows Energy Performance Bias
 
-        public static readonly RoutedCommand SetWindowsEnergyPerformanceBiasCmd = new RoutedCommand();
 
         private static void SetWindowsEnergyPerformanceBiasCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
@@ -560,7 +535,6 @@ namespace Rtx64ControlPanel
         /// </summary>
         #region SubsystemStartupType
 
-        public static readonly RoutedCommand SetSubsystemStartupTypeCmd = new RoutedCommand();
 
         private static void SetSubsystemStartupTypeCanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
@@ -629,7 +603,6 @@ namespace Rtx64ControlPanel
         #endregion
 
         #region Monitor Component commands
-        private static readonly RoutedCommand monitorComponentCmd = new RoutedCommand();
 
         private static void CanExecuteMonitorComponentCmd(object sender, CanExecuteRoutedEventArgs e)
         {

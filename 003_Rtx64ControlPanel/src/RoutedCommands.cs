@@ -16,7 +16,6 @@ using System.Windows.Controls;
 using System.ComponentModel;
 using IntervalZero.RTX64.Control;
 using System.ServiceProcess;
-using IntervalZero.RTX64.RTAPI.Monitor;
 using System.Management;
 using System.Linq;
 using IntervalZero.RTX64.RTAPI.IO;
@@ -990,7 +989,7 @@ namespace Rtx64ControlPanel
             /// </summary>
             internal static bool AllowSubSystemToStop()
             {
-                  if (ControlSubsystem.StateEx == SubsystemState.StateStarted)
+                  if (ControlSubsystem.StateEx == SubsystemState.Started)
                   {
                         // the subsystem is up and running; shut it down
                         if (IsDebuggerRunning())

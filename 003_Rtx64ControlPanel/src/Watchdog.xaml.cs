@@ -76,7 +76,7 @@ namespace Rtx64ControlPanel
             if (e.Key == Key.Enter || e.Key == Key.Return)
             {
                 SetWatchdogTimout();
-                ControlPanel.MainWindow.AdvanceFocus();
+                MainWindow.AdvanceFocus();
             }
         }
 
@@ -87,9 +87,10 @@ namespace Rtx64ControlPanel
             // the range error and puts the stored timeout back in the box.
             if (!UInt32.TryParse(WatchdogTimeoutTextBox.Text, out result))
             {
-                ControlPanel.Error.DisplayRangeError("watchdog timeout", 1, 0xffffffff, "");
+                Error.DisplayRangeError("watchdog timeout", 1, 0xffffffff, "");
 
                 WatchdogTimeoutTextBox.Text = RoutedCommands.ConfigSubsystem.WatchdogTimeout.ToString();
+                return;
             }
             if (result != RoutedCommands.ConfigSubsystem.WatchdogTimeout)
             {

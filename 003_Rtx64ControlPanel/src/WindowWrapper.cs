@@ -1,13 +1,9 @@
 using System;
-using System.Management;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
-using IntervalZero.RTX64.Rtapi64;
-using IntervalZero.RTX64.Utility.Utility;
 using System.Windows.Forms;
 using System.Windows.Controls.Primitives;
-using IntervalZero.RTX64.Monitoring.Monitor.Client;
 
 namespace Rtx64ControlPanel
 {

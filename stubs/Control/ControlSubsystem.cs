@@ -19,6 +19,7 @@ namespace IntervalZero.RTX64.Control
         public void Start()
         {
             StandInStore.Set("SubsystemState", SubsystemState.Started);
+            StandInStore.Delete("RestartNeeded");
             MessageBusAPIs.Broadcast(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_START);
         }
 

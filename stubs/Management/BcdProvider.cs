@@ -70,11 +70,14 @@ namespace System.Management
     /// <summary>
     /// Reads the store file: "object {id} 0xTYPE" starts an object, and each line after it is one of
     /// its elements, "0xTYPE kind value", where kind is string, integer, boolean, object, objectlist
-    /// (ids separated by spaces) or device ("device-type|path|additional options").
+    /// (ids separated by spaces) or device ("device-type|path|additional options"). "current {id}"
+    /// names the loader that Windows was started from.
     /// </summary>
     internal static class BcdStoreFile
     {
         internal const string PathVariable = "BCDSTORE_FILE";
+
+        private const string CurrentLoaderId = "{fa926493-6f1c-4193-a414-58f0b2456d1e}";
 
         internal class Entry
         {
@@ -93,6 +96,7 @@ namespace System.Management
             }
 
             Entry current = null;
+            string currentLoader = null;
             foreach (string rawLine in File.ReadAllLines(path))
             {
                 string line = rawLine.Trim();
@@ -101,7 +105,11 @@ namespace System.Management
                     continue;
                 }
                 string[] parts = line.Split(new[] { ' ', '\t' }, 3, StringSplitOptions.RemoveEmptyEntries);
-                if (parts[0] == "object")
+                if (parts[0] == "current")
+                {
+                    currentLoader = parts[1];
+                }
+                else if (parts[0] == "object")
                 {
                     current = new Entry { Id = parts[1], Type = (uint)ParseNumber(parts[2]) };
                     objects[current.Id] = current;
@@ -110,6 +118,11 @@ namespace System.Management
                 {
                     current.Elements.Add(CreateElement(current.Id, (uint)ParseNumber(parts[0]), parts[1], parts.Length > 2 ? parts[2] : string.Empty));
                 }
+            }
+            // The well-known id of the loader that Windows was started from.
+            if (currentLoader != null && objects.TryGetValue(currentLoader, out Entry loader))
+            {
+                objects[CurrentLoaderId] = loader;
             }
             return objects;
         }

@@ -34,6 +34,10 @@ namespace System.Management
 
     public class ManagementScope
     {
+        public ManagementScope(string path) : this(path, new ConnectionOptions())
+        {
+        }
+
         public ManagementScope(string path, ConnectionOptions options)
         {
             Path = path;
@@ -110,6 +114,49 @@ namespace System.Management
         public object GetPropertyValue(string propertyName)
         {
             return Properties[propertyName].Value;
+        }
+    }
+
+    public class ManagementException : Exception
+    {
+        public ManagementException(string message) : base(message) { }
+    }
+
+    public class WqlEventQuery
+    {
+        public string EventClassName { get; set; }
+        public TimeSpan WithinInterval { get; set; }
+        public string Condition { get; set; }
+    }
+
+    public class EventArrivedEventArgs : EventArgs
+    {
+        public ManagementBaseObject NewEvent { get; }
+    }
+
+    public delegate void EventArrivedEventHandler(object sender, EventArrivedEventArgs e);
+
+    /// <summary>
+    /// Device arrival events come from Windows: none arrive here.
+    /// </summary>
+    public class ManagementEventWatcher
+    {
+        public ManagementEventWatcher(ManagementScope scope, WqlEventQuery query)
+        {
+        }
+
+        public event EventArrivedEventHandler EventArrived;
+
+        public void Start()
+        {
+        }
+
+        public void Stop()
+        {
+        }
+
+        public void Dispose()
+        {
         }
     }
 }
