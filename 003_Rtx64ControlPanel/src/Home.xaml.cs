@@ -196,11 +196,6 @@ namespace Rtx64ControlPanel
             RoutedCommands.RestartStackCmd.Execute(null, RoutedCommands.BoundWindow);
         }
 
-        private void StartMonitorClick(object sender, MouseButtonEventArgs e)
-        {
-            RoutedCommands.LaunchRelativeShellCmd.Execute("RTX64Monitor.exe", RoutedCommands.BoundWindow);
-        }
-
         private void CreateAnalyzerReportClick(object sender, MouseButtonEventArgs e)
         {
             RoutedCommands.LaunchRtx64AnalyzerCmd.Execute(null, RoutedCommands.BoundWindow);

@@ -177,6 +177,14 @@ namespace Rtx64ControlPanel
             Glass.ExtendGlassFrame(this);
             RoutedCommands.BindCommandsToWindow(this);
             RoutedCommands.AttachUnhandledExceptions();
+            // The start page, then the page that the command line names, as the monitor asks
+            // with "NavigateToPageCmd MonitorSettings.xaml".
+            PageFrame.Navigate(new Uri("/Rtx64ControlPanel;component/Home.xaml", UriKind.Relative));
+            string[] args = Environment.GetCommandLineArgs();
+            if (args.Length > 2)
+            {
+                ProcessMessages.ProcessCommand(IntervalZero.RTX64.Utility.Utility.FormatCplCommand(args[1], args[2], true));
+            }
             // Shrinks and moves the 1000 x 700 window only when it exceeds the work area. For
             // example, on a 1280 x 680 work area it becomes 1000 x 680, placed at the work area's
             // top-left corner.

@@ -2279,7 +2279,7 @@ namespace Rtx64ControlPanel
                 var item = new ComboBoxItem() { Content = i.ToString(), Tag = i };
                 comboBox.Items.Add(item);
                 if (i == selectedCore)
-                    selectedIndex = (int)(i - winProcStart);
+                    selectedIndex = (int)(i - winProcStart) + 1;
             }
 
             // Assigning SelectedIndex raises the combo's SelectionChanged handler.

@@ -1625,7 +1625,7 @@ namespace Rtx64ControlPanel
 
         private void OpenMonitorUIMouseDown(object sender, MouseButtonEventArgs e)
         {
-            RoutedCommands.LaunchShellCmd.Execute("RTX64Monitor.exe", RoutedCommands.BoundWindow);
+            RoutedCommands.LaunchRelativeShellCmd.Execute("RTX64Monitor.exe", RoutedCommands.BoundWindow);
 
         }
 

@@ -182,7 +182,7 @@ namespace Rtx64ControlPanel
                     // treated as success.
                     if (proc.ExitCode != 0)
                     {
-                        Error.DisplayError($"Error executing RTX64 Analyzer\\n\\nError code:{proc.ExitCode}");
+                        Error.DisplayError($"Error executing RTX64 Analyzer\n\nError code:{proc.ExitCode}");
                     }
                 }
                 catch (Exception ex)
@@ -368,7 +368,7 @@ namespace Rtx64ControlPanel
             var page = RoutedCommands.CurrentPage as ManageInterfacesandFilters;
             // The page refresh runs on every path, valid or not, so the displayed processor is
             // reloaded from the configuration.
-            RoutedCommands.InvalidatePage(page, () => page?.UpdateInteruptProcessor());
+            RoutedCommands.InvalidatePage(page, () => page?.UpdateLinkProcessor());
             // Finalize the busy state
             e.Command.SetIsRunning(false, e.Parameter);
         }

@@ -1,6 +1,6 @@
-// Stand-in for the subsystem's configuration library: the subsystem's and the TCP/IP stack's
-// settings, kept in StandInStore. A setting changed while the subsystem (or the stack) runs takes
-// effect at its next start, which RestartNeeded tells.
+// Stand-in for the subsystem's configuration library: the subsystem's settings, kept in
+// StandInStore. A setting changed while the subsystem runs takes effect at its next start, and a
+// processor or power setting at the computer's, which RestartNeeded tells.
 using System;
 using IntervalZero.RTX64.Control;
 
@@ -45,7 +45,10 @@ namespace IntervalZero.RTX64.Config
         private static void Set<T>(string name, T value, RestartKind restart = RestartKind.RestartSubSystem)
         {
             StandInStore.Set("Config\\" + name, value);
-            if (new Control.Subsystem().State == SubsystemState.Started && restart > StandInStore.Get("RestartNeeded", RestartKind.None))
+            // A computer restart is needed whatever the subsystem's state; a subsystem restart only
+            // while it runs.
+            bool running = new Control.Subsystem().State == SubsystemState.Started;
+            if ((restart == RestartKind.RestartSystem || running) && restart > StandInStore.Get("RestartNeeded", RestartKind.None))
             {
                 StandInStore.Set("RestartNeeded", restart);
             }

@@ -19,7 +19,10 @@ namespace IntervalZero.RTX64.Control
         public void Start()
         {
             StandInStore.Set("SubsystemState", SubsystemState.Started);
-            StandInStore.Delete("RestartNeeded");
+            if (StandInStore.Get("RestartNeeded", Config.RestartKind.None) == Config.RestartKind.RestartSubSystem)
+            {
+                StandInStore.Delete("RestartNeeded");
+            }
             MessageBusAPIs.Broadcast(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_START);
         }
 
@@ -44,6 +47,7 @@ namespace IntervalZero.RTX64.Control
                 return false;
             }
             StandInStore.Set("TcpipStackStarted", true);
+            StandInStore.Delete("TcpipRestartNeeded");
             return true;
         }
 
