@@ -50,7 +50,7 @@ namespace IntervalZero.RTX64
                 {
                     key.SetValue(name, strings, RegistryValueKind.MultiString);
                 }
-                else if (value is bool || value is Enum || value is int || value is uint)
+                else if (value is bool || value is Enum || value is int)
                 {
                     key.SetValue(name, Convert.ToInt32(value, CultureInfo.InvariantCulture), RegistryValueKind.DWord);
                 }

@@ -65,7 +65,8 @@ namespace RTX64Monitor
                     RunningCommands.Remove(key);
                 }
             }
-            Dispatcher.CurrentDispatcher.BeginInvoke(new Action(InvalidateRoutedCommands));
+            // Commands are asked again on the user interface thread, whichever thread their work runs on.
+            System.Windows.Application.Current?.Dispatcher.BeginInvoke(new Action(InvalidateRoutedCommands));
         }
 
         /// <summary>

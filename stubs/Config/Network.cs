@@ -68,9 +68,14 @@ namespace IntervalZero.RTX64.Config
 
         private T Get<T>(string name, T defaultValue) => StandInStore.Get(_key + name, defaultValue);
 
-        private void Set<T>(string name, T value)
+        private void Set<T>(string name, T value) => Store(_key + name, value);
+
+        /// <summary>
+        /// Keeps a setting of the stack or of one of its interfaces.
+        /// </summary>
+        internal void Store<T>(string name, T value)
         {
-            StandInStore.Set(_key + name, value);
+            StandInStore.Set(name, value);
             if (Started)
             {
                 StandInStore.Set("TcpipRestartNeeded", true);
@@ -188,14 +193,7 @@ namespace IntervalZero.RTX64.Config
 
         private T Get<T>(string name, T defaultValue) => StandInStore.Get(Key + name, defaultValue);
 
-        private void Set<T>(string name, T value)
-        {
-            StandInStore.Set(Key + name, value);
-            if (_network.Started)
-            {
-                StandInStore.Set("TcpipRestartNeeded", true);
-            }
-        }
+        private void Set<T>(string name, T value) => _network.Store(Key + name, value);
 
         public string FriendlyName { get => Get(nameof(FriendlyName), string.Empty); set => Set(nameof(FriendlyName), value); }
         public string Driver { get => Get(nameof(Driver), string.Empty); set => Set(nameof(Driver), value); }
