@@ -34,6 +34,7 @@ namespace IntervalZero.RTX64.Control
             StandInStore.Set("SubsystemState", SubsystemState.Stopped);
             StandInStore.Set("TcpipStackStarted", false);
             StandInStore.Set("MonitorState", Monitor.Subsystem.MonitorState.Disabled);
+            StandInStore.Delete("MonitorSessionFile");
             MessageBusAPIs.Broadcast(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_STOP);
         }
 
