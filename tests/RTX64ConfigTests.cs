@@ -176,6 +176,7 @@ namespace Tests
             finally
             {
                 ArgumentProcessor.RelaunchedAsAdministrator = false;
+                File.Delete("RTX64ConfigElevatedOutput.txt");
             }
         }
     }
