@@ -1,6 +1,7 @@
 // Where the stand-ins of the subsystem's libraries keep their settings and state: values under the
-// registry key that the programs watch (HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\RTX64),
-// so every program on this machine sees the same values. Mono keeps the registry in files.
+// registry keys that the programs watch (state under HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\RTX64,
+// settings under HKEY_LOCAL_MACHINE\SOFTWARE\IntervalZero\RTX64), so every program on this machine
+// sees the same values. Mono keeps the registry in files.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -13,12 +14,25 @@ namespace IntervalZero.RTX64
         internal const string KeyPath = @"SYSTEM\CurrentControlSet\Control\RTX64";
 
         /// <summary>
+        /// The key of the settings, where the control panel watches for the restarts they need.
+        /// </summary>
+        internal const string SettingsKeyPath = @"SOFTWARE\IntervalZero\RTX64";
+
+        /// <summary>
+        /// A path under KeyPath, or one that starts with SettingsKeyPath.
+        /// </summary>
+        private static string FullPath(string path)
+        {
+            return path.StartsWith(SettingsKeyPath) ? path : path.Length == 0 ? KeyPath : KeyPath + "\\" + path;
+        }
+
+        /// <summary>
         /// A name may hold subkeys, as in "Network0\Interfaces\eth0\Mtu".
         /// </summary>
         private static string Split(ref string name)
         {
             int split = name.LastIndexOf('\\');
-            string path = split < 0 ? KeyPath : KeyPath + "\\" + name.Substring(0, split);
+            string path = FullPath(split < 0 ? string.Empty : name.Substring(0, split));
             name = name.Substring(split + 1);
             return path;
         }
@@ -63,9 +77,9 @@ namespace IntervalZero.RTX64
 
         internal static void Delete(string name)
         {
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(Split(ref name)))
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(Split(ref name), true))
             {
-                key.DeleteValue(name, false);
+                key?.DeleteValue(name, false);
             }
         }
 
@@ -74,7 +88,7 @@ namespace IntervalZero.RTX64
         /// </summary>
         internal static string[] SubKeys(string path)
         {
-            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(KeyPath + "\\" + path))
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(FullPath(path)))
             {
                 return key?.GetSubKeyNames() ?? new string[0];
             }
@@ -82,7 +96,7 @@ namespace IntervalZero.RTX64
 
         internal static void DeleteSubKey(string path)
         {
-            Registry.LocalMachine.DeleteSubKeyTree(KeyPath + "\\" + path, false);
+            Registry.LocalMachine.DeleteSubKeyTree(FullPath(path), false);
         }
 
         /// <summary>

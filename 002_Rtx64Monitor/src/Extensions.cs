@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
@@ -16,9 +15,9 @@ namespace RTX64Monitor
         private static readonly object RunningLock = new object();
 
         /// <summary>
-        /// The commands whose work is running, each with the parameter it was started with.
+        /// The commands whose work is running, whatever parameter it was started or ended with.
         /// </summary>
-        private static readonly HashSet<Tuple<ICommand, object>> RunningCommands = new HashSet<Tuple<ICommand, object>>();
+        private static readonly HashSet<ICommand> RunningCommands = new HashSet<ICommand>();
 
         /// <summary>
         /// Makes WPF ask every command's CanExecute again.
@@ -41,13 +40,13 @@ namespace RTX64Monitor
         }
 
         /// <summary>
-        /// True while the command's work runs for any parameter.
+        /// True while the command's work runs.
         /// </summary>
         public static bool IsRunning(this ICommand command)
         {
             lock (RunningLock)
             {
-                return RunningCommands.Any(running => running.Item1 == command);
+                return RunningCommands.Contains(command);
             }
         }
 
@@ -55,14 +54,13 @@ namespace RTX64Monitor
         {
             lock (RunningLock)
             {
-                var key = Tuple.Create(command, parameter);
                 if (isRunning)
                 {
-                    RunningCommands.Add(key);
+                    RunningCommands.Add(command);
                 }
                 else
                 {
-                    RunningCommands.Remove(key);
+                    RunningCommands.Remove(command);
                 }
             }
             // Commands are asked again on the user interface thread, whichever thread their work runs on.

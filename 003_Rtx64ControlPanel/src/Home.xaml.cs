@@ -37,7 +37,6 @@ namespace Rtx64ControlPanel
         public Home()
         {
             InitializeComponent();
-            StartMessageBusEvents();
         }
 
         public string StackState
@@ -85,7 +84,7 @@ namespace Rtx64ControlPanel
             bool started = RoutedCommands.ConfigRtxNetwork.Started;
             StackState = started ? "started." : "stopped.";
             StartStackButton.IsEnabled = !started && RoutedCommands.StartStackCmd.CanExecute(null, this);
-            StopStackButton.IsEnabled = started && RoutedCommands.StartStackCmd.CanExecute(null, this);
+            StopStackButton.IsEnabled = started && RoutedCommands.StartStackCmd.CanExecute("stop", this);
             RestartStackButton.IsEnabled = RoutedCommands.RestartStackCmd.CanExecute(null, this);
         }
 
@@ -129,7 +128,7 @@ namespace Rtx64ControlPanel
         /// <summary>
         /// Takes the commands that the other programs send until StopMessageBusEvents.
         /// </summary>
-        private static void StartMessageBusEvents()
+        public static void StartMessageBusEvents()
         {
             if (_messageBusEvents)
             {
@@ -203,7 +202,7 @@ namespace Rtx64ControlPanel
 
         private void ActivateClick(object sender, MouseButtonEventArgs e)
         {
-            RoutedCommands.LaunchActivationUtilityCmd.Execute(null, RoutedCommands.BoundWindow);
+            RoutedCommands.LaunchActivationUtilityCmd.Execute(string.Empty, RoutedCommands.BoundWindow);
         }
 
         private void RestartComputerClick(object sender, MouseButtonEventArgs e)

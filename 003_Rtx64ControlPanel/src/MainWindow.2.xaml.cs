@@ -177,6 +177,7 @@ namespace Rtx64ControlPanel
             Glass.ExtendGlassFrame(this);
             RoutedCommands.BindCommandsToWindow(this);
             RoutedCommands.AttachUnhandledExceptions();
+            Home.StartMessageBusEvents();
             // The start page, then the page that the command line names, as the monitor asks
             // with "NavigateToPageCmd MonitorSettings.xaml".
             PageFrame.Navigate(new Uri("/Rtx64ControlPanel;component/Home.xaml", UriKind.Relative));

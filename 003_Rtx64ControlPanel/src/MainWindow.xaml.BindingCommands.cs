@@ -300,7 +300,7 @@ namespace Rtx64ControlPanel
                             (sender as MainWindow)?.PageFrame.Refresh();
                             CurrentPage?.InvalidateVisual();
                             RoutedCommands.UpdateStartSubSystemGUI();
-
+                            e.Command.SetIsRunning(false, e.Parameter);
                             return;
                         }
                     }

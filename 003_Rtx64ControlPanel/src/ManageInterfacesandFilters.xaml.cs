@@ -140,7 +140,7 @@ namespace Rtx64ControlPanel
             InitializeComponent();
         }
 
-        private IConfigNetworkInterface CurrentInterface
+        internal IConfigNetworkInterface CurrentInterface
         {
             get; set;
         }      

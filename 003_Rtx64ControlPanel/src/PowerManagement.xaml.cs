@@ -21,7 +21,7 @@ namespace Rtx64ControlPanel
             _loading = true;
             EnbleSpeedStep.IsChecked = !RoutedCommands.ConfigSubsystem.DisableSpeedStep;
             EnbleSpeedStep.IsEnabled = RoutedCommands.EnableSpeedStepCmd.CanExecute(null, this);
-            EnergyPerformanceBiasSlider.Value = Settings.Default.WindowsEnergyPerformanceBiasSliderValue;
+            EnergyPerformanceBiasSlider.Value = RoutedCommands.ConfigSubsystem.WindowsEnergyPerformanceBias;
             EnergyPerformanceBiasStackPanel.IsEnabled = RoutedCommands.WindowsEnergyPerformanceBiasCmd.CanExecute(null, this);
             _loading = false;
         }

@@ -253,8 +253,7 @@ namespace Rtx64ControlPanel
                 proc.EnableRaisingEvents = true;
 
                 proc.StartInfo.FileName = RoutedCommands.ActivationUtilityPath;
-                // The command parameter is passed unchanged as the tool's command line. A null
-                // parameter would throw here, inside the worker.
+                // The command parameter is passed unchanged as the tool's command line.
                 proc.StartInfo.Arguments = e.Parameter.ToString();
                 // The "runAs" verb asks Windows to start the tool elevated. If the user declines
                 // the prompt, Start throws and the catch below reports it instead of failing

@@ -838,6 +838,7 @@ namespace Rtx64ControlPanel
                 {
                     // Failures are rethrown to the command caller instead of being shown here,
                     // unlike the other setters in this class.
+                    e.Command.SetIsRunning(false, e.Parameter);
                     throw;
                 }
 

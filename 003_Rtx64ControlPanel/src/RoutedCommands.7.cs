@@ -242,8 +242,7 @@ namespace Rtx64ControlPanel
                             (sender as MainWindow)?.PageFrame.Refresh();
                             CurrentPage?.InvalidateVisual();
                             UpdateStartSubSystemGUI();
-                            // On cancel, the running flag set at the top of the method is not
-                            // cleared here.
+                            Extensions.SetIsRunning(e.Command, false, e.Parameter);
                             return;
                         }
 

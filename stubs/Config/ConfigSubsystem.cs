@@ -26,10 +26,11 @@ namespace IntervalZero.RTX64.Config
         NotSupported = 1,
         FlatMode = 2,
         CLOSMode = 3,
-        EnabledFlatPolicy = 4,
-        EnabledClosPolicy = 5,
-        CoS = 6,
-        PlatformQoS = 7
+        // The same two modes under the names that other callers use.
+        EnabledFlatPolicy = FlatMode,
+        EnabledClosPolicy = CLOSMode,
+        PlatformQoS = FlatMode,
+        CoS = CLOSMode
     }
 
     public enum SubsystemStartMode
@@ -40,32 +41,37 @@ namespace IntervalZero.RTX64.Config
 
     public class Subsystem
     {
-        private static T Get<T>(string name, T defaultValue) => StandInStore.Get("Config\\" + name, defaultValue);
+        /// <summary>
+        /// The settings and RestartNeeded are kept in the key that the control panel watches.
+        /// </summary>
+        internal const string Key = StandInStore.SettingsKeyPath + "\\";
+
+        private static T Get<T>(string name, T defaultValue) => StandInStore.Get(Key + name, defaultValue);
 
         private static void Set<T>(string name, T value, RestartKind restart = RestartKind.RestartSubSystem)
         {
-            StandInStore.Set("Config\\" + name, value);
+            StandInStore.Set(Key + name, value);
             // A computer restart is needed whatever the subsystem's state; a subsystem restart only
             // while it runs.
             bool running = new Control.Subsystem().State == SubsystemState.Started;
-            if ((restart == RestartKind.RestartSystem || running) && restart > StandInStore.Get("RestartNeeded", RestartKind.None))
+            if ((restart == RestartKind.RestartSystem || running) && restart > StandInStore.Get(Key + "RestartNeeded", RestartKind.None))
             {
-                StandInStore.Set("RestartNeeded", restart);
+                StandInStore.Set(Key + "RestartNeeded", restart);
             }
         }
 
         private static void Reset(string name)
         {
-            StandInStore.Delete("Config\\" + name);
+            StandInStore.Delete(Key + name);
         }
 
         /// <summary>
         /// What the changed settings need before they take effect; the subsystem's start clears it.
         /// </summary>
-        public RestartKind RestartNeeded => StandInStore.Get("RestartNeeded", RestartKind.None);
+        public RestartKind RestartNeeded => StandInStore.Get(Key + "RestartNeeded", RestartKind.None);
 
-        public RDTFeatureMode CATMode { get => Get(nameof(CATMode), RDTFeatureMode.Disabled); set => Set(nameof(CATMode), value); }
-        public RDTFeatureMode MBAMode { get => Get(nameof(MBAMode), RDTFeatureMode.Disabled); set => Set(nameof(MBAMode), value); }
+        public RDTFeatureMode CATMode { get => Get(nameof(CATMode), RDTFeatureMode.FlatMode); set => Set(nameof(CATMode), value); }
+        public RDTFeatureMode MBAMode { get => Get(nameof(MBAMode), RDTFeatureMode.FlatMode); set => Set(nameof(MBAMode), value); }
         public RDTState RDT { get => Get(nameof(RDT), RDTState.Disabled); set => Set(nameof(RDT), value); }
         public ulong DefaultTimeQuantum { get => Get(nameof(DefaultTimeQuantum), 0UL); set => Set(nameof(DefaultTimeQuantum), value); }
         public uint HALTimerPeriod { get => Get(nameof(HALTimerPeriod), 100U); set => Set(nameof(HALTimerPeriod), value); }

@@ -61,8 +61,13 @@ namespace IntervalZero.RTX64.Config
         public Network(uint stackId)
         {
             StackId = stackId;
-            _key = $"Network{stackId}\\";
+            _key = StackKey(stackId);
         }
+
+        /// <summary>
+        /// The stack's settings and RestartNeeded are kept in the key that the control panel watches.
+        /// </summary>
+        internal static string StackKey(uint stackId) => $@"{StandInStore.SettingsKeyPath}\RTTCPIP\TCPIP{stackId:D2}\";
 
         public uint StackId { get; }
 
@@ -78,7 +83,7 @@ namespace IntervalZero.RTX64.Config
             StandInStore.Set(name, value);
             if (Started)
             {
-                StandInStore.Set("TcpipRestartNeeded", true);
+                StandInStore.Set(_key + "RestartNeeded", true);
             }
         }
 
@@ -89,18 +94,18 @@ namespace IntervalZero.RTX64.Config
         /// <summary>
         /// True when settings changed while the stack ran; the stack's start clears it.
         /// </summary>
-        public bool RestartNeeded => StandInStore.Get("TcpipRestartNeeded", false);
+        public bool RestartNeeded => StandInStore.Get(_key + "RestartNeeded", false);
 
         public bool AutoStart { get => Get(nameof(AutoStart), false); set => Set(nameof(AutoStart), value); }
         public bool Verbose { get => Get(nameof(Verbose), false); set => Set(nameof(Verbose), value); }
-        public uint IdealProcessor { get => Get(nameof(IdealProcessor), 1U); set => Set(nameof(IdealProcessor), value); }
+        public uint IdealProcessor { get => Get(nameof(IdealProcessor), 0U); set => Set(nameof(IdealProcessor), value); }
         public uint IpFragmentTimeout { get => Get(nameof(IpFragmentTimeout), 60U); set => Set(nameof(IpFragmentTimeout), value); }
         public uint MaxArpEntries { get => Get(nameof(MaxArpEntries), 64U); set => Set(nameof(MaxArpEntries), value); }
         public uint MaxSockets { get => Get(nameof(MaxSockets), 256U); set => Set(nameof(MaxSockets), value); }
         public uint Memory { get => Get(nameof(Memory), 4096U); set => Set(nameof(Memory), value); }
         public uint StackMTU { get => Get(nameof(StackMTU), 1500U); set => Set(nameof(StackMTU), value); }
         public uint TickInterval { get => Get(nameof(TickInterval), 10U); set => Set(nameof(TickInterval), value); }
-        public uint TimerIdealProcessor { get => Get(nameof(TimerIdealProcessor), 1U); set => Set(nameof(TimerIdealProcessor), value); }
+        public uint TimerIdealProcessor { get => Get(nameof(TimerIdealProcessor), 0U); set => Set(nameof(TimerIdealProcessor), value); }
         public uint TimerPriority { get => Get(nameof(TimerPriority), 63U); set => Set(nameof(TimerPriority), value); }
 
         public void ResetAutoStart() => Reset(nameof(AutoStart));
@@ -173,12 +178,15 @@ namespace IntervalZero.RTX64.Config
 
     public class NetworkInterface : IConfigNetworkInterface
     {
+        /// <summary>
+        /// Numbered as the control panel's interrupt type tags.
+        /// </summary>
         public enum InterruptType
         {
-            LineBased = 0,
-            Msi = 1,
-            MsiX = 2,
-            AtDPCLevel = 3
+            AtDPCLevel = 0,
+            LineBased = 1,
+            Msi = 2,
+            MsiX = 3
         }
 
         private readonly Network _network;

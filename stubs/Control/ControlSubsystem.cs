@@ -19,12 +19,19 @@ namespace IntervalZero.RTX64.Control
         public void Start()
         {
             StandInStore.Set("SubsystemState", SubsystemState.Started);
-            if (StandInStore.Get("RestartNeeded", Config.RestartKind.None) == Config.RestartKind.RestartSubSystem)
+            if (StandInStore.Get(Config.Subsystem.Key + "RestartNeeded", Config.RestartKind.None) == Config.RestartKind.RestartSubSystem)
             {
-                StandInStore.Delete("RestartNeeded");
+                StandInStore.Delete(Config.Subsystem.Key + "RestartNeeded");
             }
             MessageBusAPIs.Broadcast(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_START);
+            // The stack set to start with the subsystem starts only under StartTcpipStack's rule.
+            if (new Config.Network(0).AutoStart && IsStackLicensed)
+            {
+                StartTcpipStack();
+            }
         }
+
+        private static bool IsStackLicensed => new Config.Product().IsTcpStackLicensed(Config.ProductModel.StackType.RttcpIp);
 
         /// <summary>
         /// Stopping the subsystem stops its TCP/IP stack and disables monitoring.
@@ -39,16 +46,20 @@ namespace IntervalZero.RTX64.Control
         }
 
         /// <summary>
-        /// False when the subsystem is not running.
+        /// False when the subsystem is not running; refuses while the stack is not licensed.
         /// </summary>
         public bool StartTcpipStack()
         {
+            if (!IsStackLicensed)
+            {
+                throw new RTX64Exception("The RT-TCP/IP stack is not licensed.");
+            }
             if (State != SubsystemState.Started)
             {
                 return false;
             }
             StandInStore.Set("TcpipStackStarted", true);
-            StandInStore.Delete("TcpipRestartNeeded");
+            StandInStore.Delete(Config.Network.StackKey(0) + "RestartNeeded");
             return true;
         }
 

@@ -82,7 +82,10 @@ namespace IntervalZero.RTX64.Monitor
             set => StandInStore.Set("MonitorMTBSize", value);
         }
 
-        public ulong UseableRam => Utility.Utility.UseableRam();
+        /// <summary>
+        /// The memory that monitoring may use, in megabytes like MTBSize.
+        /// </summary>
+        public ulong UseableRam => Utility.Utility.UseableRam() / (1024 * 1024);
 
         public void ResetAllMonitorProperties()
         {
