@@ -134,7 +134,7 @@ namespace IntervalZero.RTX64.Monitor
         public void Stop()
         {
             RequireState("stop", MonitorState.Started, MonitorState.Paused);
-            Record(MF_EVENT_KIND.MF_EVENT_GENERAL_RESERVED, "Session stopped");
+            Record(MF_EVENT_KIND.MF_EVENT_GENERAL_RESERVED, "Session stopped", true);
             StandInStore.Delete("MonitorSessionFile");
             SetState(MonitorState.Enabled);
         }
@@ -164,19 +164,19 @@ namespace IntervalZero.RTX64.Monitor
         public void SetTriggers(MF_EVENT_KIND kind, TriggerKinds triggers)
         {
             TriggerKinds[] all = GetTriggers();
-            all[(int)kind] |= triggers;
+            all[(int)kind] = triggers;
             SetTriggers(all);
         }
 
         /// <summary>
-        /// Adds the triggers of each event kind, by its position in the list.
+        /// Sets the triggers of each event kind, by its position in the list.
         /// </summary>
         public void SetTriggers(TriggerKinds[] triggers)
         {
             TriggerKinds[] all = GetTriggers();
             for (int i = 0; i < triggers.Length && i < all.Length; i++)
             {
-                all[i] |= triggers[i];
+                all[i] = triggers[i];
             }
             SetTriggerList("MonitorTriggers", all);
         }
@@ -198,7 +198,7 @@ namespace IntervalZero.RTX64.Monitor
             TriggerKinds[] all = GetTriggersForCustomEvents();
             for (int i = 0; i < triggers.Length && i < all.Length; i++)
             {
-                all[i] |= triggers[i];
+                all[i] = triggers[i];
             }
             SetTriggerList("MonitorCustomTriggers", all);
         }
@@ -290,12 +290,12 @@ namespace IntervalZero.RTX64.Monitor
         }
 
         /// <summary>
-        /// Appends an event to the running session's file.
+        /// Appends an event to the running session's file, or with evenPaused to a paused one's.
         /// </summary>
-        private void Record(MF_EVENT_KIND kind, string data)
+        private void Record(MF_EVENT_KIND kind, string data, bool evenPaused = false)
         {
             string file = StandInStore.Get("MonitorSessionFile", string.Empty);
-            if (file.Length > 0 && State == MonitorState.Started)
+            if (file.Length > 0 && (State == MonitorState.Started || (evenPaused && State == MonitorState.Paused)))
             {
                 File.AppendAllText(file, new MonitorEvent(DateTime.Now, (uint)kind, data).ToLine() + Environment.NewLine);
             }
