@@ -46,6 +46,8 @@ namespace IntervalZero.RTX64.Config
         /// </summary>
         internal const string Key = StandInStore.SettingsKeyPath + "\\";
 
+        internal const string RestartNeededName = Key + "RestartNeeded";
+
         private static T Get<T>(string name, T defaultValue) => StandInStore.Get(Key + name, defaultValue);
 
         private static void Set<T>(string name, T value, RestartKind restart = RestartKind.RestartSubSystem)
@@ -54,9 +56,9 @@ namespace IntervalZero.RTX64.Config
             // A computer restart is needed whatever the subsystem's state; a subsystem restart only
             // while it runs.
             bool running = new Control.Subsystem().State == SubsystemState.Started;
-            if ((restart == RestartKind.RestartSystem || running) && restart > StandInStore.Get(Key + "RestartNeeded", RestartKind.None))
+            if ((restart == RestartKind.RestartSystem || running) && restart > StandInStore.Get(RestartNeededName, RestartKind.None))
             {
-                StandInStore.Set(Key + "RestartNeeded", restart);
+                StandInStore.Set(RestartNeededName, restart);
             }
         }
 
@@ -68,7 +70,7 @@ namespace IntervalZero.RTX64.Config
         /// <summary>
         /// What the changed settings need before they take effect; the subsystem's start clears it.
         /// </summary>
-        public RestartKind RestartNeeded => StandInStore.Get(Key + "RestartNeeded", RestartKind.None);
+        public RestartKind RestartNeeded => StandInStore.Get(RestartNeededName, RestartKind.None);
 
         public RDTFeatureMode CATMode { get => Get(nameof(CATMode), RDTFeatureMode.FlatMode); set => Set(nameof(CATMode), value); }
         public RDTFeatureMode MBAMode { get => Get(nameof(MBAMode), RDTFeatureMode.FlatMode); set => Set(nameof(MBAMode), value); }

@@ -61,13 +61,9 @@ namespace IntervalZero.RTX64.Config
         public Network(uint stackId)
         {
             StackId = stackId;
-            _key = StackKey(stackId);
+            // The stack's settings and RestartNeeded are kept in the key that the control panel watches.
+            _key = $@"{StandInStore.SettingsKeyPath}\RTTCPIP\TCPIP{stackId:D2}\";
         }
-
-        /// <summary>
-        /// The stack's settings and RestartNeeded are kept in the key that the control panel watches.
-        /// </summary>
-        internal static string StackKey(uint stackId) => $@"{StandInStore.SettingsKeyPath}\RTTCPIP\TCPIP{stackId:D2}\";
 
         public uint StackId { get; }
 
@@ -83,7 +79,7 @@ namespace IntervalZero.RTX64.Config
             StandInStore.Set(name, value);
             if (Started)
             {
-                StandInStore.Set(_key + "RestartNeeded", true);
+                StandInStore.Set(RestartNeededName, true);
             }
         }
 
@@ -94,7 +90,9 @@ namespace IntervalZero.RTX64.Config
         /// <summary>
         /// True when settings changed while the stack ran; the stack's start clears it.
         /// </summary>
-        public bool RestartNeeded => StandInStore.Get(_key + "RestartNeeded", false);
+        public bool RestartNeeded => StandInStore.Get(RestartNeededName, false);
+
+        internal string RestartNeededName => _key + "RestartNeeded";
 
         public bool AutoStart { get => Get(nameof(AutoStart), false); set => Set(nameof(AutoStart), value); }
         public bool Verbose { get => Get(nameof(Verbose), false); set => Set(nameof(Verbose), value); }

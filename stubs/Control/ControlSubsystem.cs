@@ -19,9 +19,9 @@ namespace IntervalZero.RTX64.Control
         public void Start()
         {
             StandInStore.Set("SubsystemState", SubsystemState.Started);
-            if (StandInStore.Get(Config.Subsystem.Key + "RestartNeeded", Config.RestartKind.None) == Config.RestartKind.RestartSubSystem)
+            if (new Config.Subsystem().RestartNeeded == Config.RestartKind.RestartSubSystem)
             {
-                StandInStore.Delete(Config.Subsystem.Key + "RestartNeeded");
+                StandInStore.Delete(Config.Subsystem.RestartNeededName);
             }
             MessageBusAPIs.Broadcast(RTMB_SUBSYSTEM_EVENT.RTMB_SUBSYSTEM_START);
             // The stack set to start with the subsystem starts only under StartTcpipStack's rule.
@@ -59,7 +59,7 @@ namespace IntervalZero.RTX64.Control
                 return false;
             }
             StandInStore.Set("TcpipStackStarted", true);
-            StandInStore.Delete(Config.Network.StackKey(0) + "RestartNeeded");
+            StandInStore.Delete(new Config.Network(0).RestartNeededName);
             return true;
         }
 

@@ -173,12 +173,7 @@ namespace IntervalZero.RTX64.Monitor
         /// </summary>
         public void SetTriggers(TriggerKinds[] triggers)
         {
-            TriggerKinds[] all = GetTriggers();
-            for (int i = 0; i < triggers.Length && i < all.Length; i++)
-            {
-                all[i] = triggers[i];
-            }
-            SetTriggerList("MonitorTriggers", all);
+            SetTriggerPositions("MonitorTriggers", TriggerCount, triggers);
         }
 
         public void ResetTriggers(MF_EVENT_KIND kind, TriggerKinds triggers)
@@ -195,12 +190,7 @@ namespace IntervalZero.RTX64.Monitor
 
         public void SetTriggersForCustomEvents(TriggerKinds[] triggers)
         {
-            TriggerKinds[] all = GetTriggersForCustomEvents();
-            for (int i = 0; i < triggers.Length && i < all.Length; i++)
-            {
-                all[i] = triggers[i];
-            }
-            SetTriggerList("MonitorCustomTriggers", all);
+            SetTriggerPositions("MonitorCustomTriggers", CustomEventCount, triggers);
         }
 
         /// <summary>
@@ -268,6 +258,16 @@ namespace IntervalZero.RTX64.Monitor
         private static TriggerKinds[] GetTriggerList(string name, int length)
         {
             return StandInStore.GetList(name, length).Select(value => (TriggerKinds)value).ToArray();
+        }
+
+        /// <summary>
+        /// Sets the given positions of the list; the others keep their triggers.
+        /// </summary>
+        private void SetTriggerPositions(string name, int length, TriggerKinds[] triggers)
+        {
+            TriggerKinds[] all = GetTriggerList(name, length);
+            Array.Copy(triggers, all, Math.Min(triggers.Length, all.Length));
+            SetTriggerList(name, all);
         }
 
         private void SetTriggerList(string name, TriggerKinds[] triggers)
