@@ -172,6 +172,15 @@ namespace Tests
                 Assert.Equal(0, exitCode);
                 Assert.Equal(string.Empty, output);
                 Assert.Contains("Windows 10 with the real-time subsystem", File.ReadAllText("RTX64ConfigElevatedOutput.txt"));
+
+                // A failing command's error replaces the earlier output instead of being lost.
+                (exitCode, output) = Run("***Launched_From_NonAdmin***", "/BootConfiguration", "{00000000-0000-0000-0000-000000000000}");
+
+                Assert.Equal(1, exitCode);
+                Assert.Equal(string.Empty, output);
+                string written = File.ReadAllText("RTX64ConfigElevatedOutput.txt");
+                Assert.Contains("Error executing /BootConfiguration", written);
+                Assert.DoesNotContain("Windows 10", written);
             }
             finally
             {

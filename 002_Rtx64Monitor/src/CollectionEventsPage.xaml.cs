@@ -272,22 +272,27 @@ namespace Rtx64Monitor
             // The previous value is saved and restored rather than reset to false, so a caller
             // that already had the flag raised keeps it raised.
             _ignoreCheck = true;
-            MF_EVENT_KIND[] monitorEvents;
             try
             {
-                monitorEvents = MainWindow.MonitorSubsystem.GetMonitorEvents();
+                MF_EVENT_KIND[] monitorEvents;
+                try
+                {
+                    monitorEvents = MainWindow.MonitorSubsystem.GetMonitorEvents();
+                }
+                catch (Exception)
+                {
+                    // If the first query throws, the query is retried with the argument true. Any
+                    // exception from the retry reaches the caller, after the flag is restored.
+                    monitorEvents = MainWindow.MonitorSubsystem.GetMonitorEvents(true);
+                }
+
+                // Update the tree
+                UpdateEventEnableTree(monitorEvents, EventTree);
             }
-            catch (Exception)
+            finally
             {
-                // If the first query throws, the query is retried with the argument true. Any
-                // exception from the retry reaches the caller.
-                monitorEvents = MainWindow.MonitorSubsystem.GetMonitorEvents(true);
+                _ignoreCheck = previousIgnoreCheck;
             }
-
-            // Update the tree
-            UpdateEventEnableTree(monitorEvents, EventTree);
-
-            _ignoreCheck = previousIgnoreCheck;
         }
 
         [SuppressMessage("Code Quality", "IDE0051:Remove unused private members", Justification = "<Pending>")]

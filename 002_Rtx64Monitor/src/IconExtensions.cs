@@ -10,7 +10,9 @@ namespace Rtx64Monitor
         {
             // GetHbitmap creates a GDI bitmap that the garbage collector does not track. It is
             // deleted once the BitmapSource has been built from it.
-            var bmpHandle = icon.ToBitmap().GetHbitmap();
+            IntPtr bmpHandle;
+            using (var bitmap = icon.ToBitmap())
+                bmpHandle = bitmap.GetHbitmap();
             ImageSource ims = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(bmpHandle, IntPtr.Zero, Int32Rect.Empty, System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
             NativeMethods.DeleteObject(bmpHandle);
             return ims;

@@ -618,12 +618,12 @@ namespace Rtx64Monitor
                     }
                     catch (Exception ex)
                     {
-                        // A receive failure is reported from the worker thread, and then the loop
+                        // A receive failure is reported on the window's thread, and then the loop
                         // keeps receiving.
-                        MessageBox.Show(WindowInstance,
+                        WindowInstance.Dispatcher.Invoke(() => MessageBox.Show(WindowInstance,
                             $"Error receiving messagebus message.\n{ex.Message}",
                             "RTX64 Monitor Utility",
-                            MessageBoxButton.OK, MessageBoxImage.Error);
+                            MessageBoxButton.OK, MessageBoxImage.Error));
                     }
                 }
 

@@ -47,13 +47,13 @@ namespace Rtx64Monitor
         /// <summary>
         /// FolderBrowserDialog has no title property. This is posted with BeginInvoke before
         /// ShowDialog, so it runs once the modal dialog is pumping messages. A timer then renames
-        /// every window in this process whose title differs from the page title. It keeps polling
+        /// every window in this process whose title differs from the main window's title. It keeps polling
         /// every 500 ms for up to 5 seconds or until a rename happens.
         /// </summary>
         private void ChangeFolderBrowserBoxTitle(string title)
         {
             var titleChanged = false;
-            string mainWindowTitle = this.Title;
+            string mainWindowTitle = MainWindow.WindowInstance.Title;
             TimerCallback timerCallback = delegate (object e)
             {
                 var windowTitle = new StringBuilder(1024);
@@ -549,7 +549,7 @@ namespace Rtx64Monitor
                                     // Split files insert the index before the extension. For
                                     // example, "C:\out\run.txt" is followed by "run.1.txt",
                                     // "run.2.txt" and so on, in the same folder.
-                                    var fileName = Path.Combine(textFileInfo.DirectoryName, $"{textFileInfo.Name.Replace(textFileInfo.Extension, "")}.{fileIndex}{textFileInfo.Extension}");
+                                    var fileName = Path.Combine(textFileInfo.DirectoryName, $"{Path.GetFileNameWithoutExtension(textFileInfo.Name)}.{fileIndex}{textFileInfo.Extension}");
                                     try
                                     {
                                         writer = File.CreateText(fileName);
@@ -615,7 +615,9 @@ namespace Rtx64Monitor
             {
                 try
                 {
-                    process.Start();
+                    // Only a conversion that ended without an error or a cancel is opened.
+                    if (string.IsNullOrEmpty(ErrorString) && !Worker.CancellationPending)
+                        process.Start();
                 }
 
                 catch (Exception launchex)
@@ -640,6 +642,7 @@ namespace Rtx64Monitor
 
                 page.Progress.Visibility = Visibility.Hidden;
                 page.Cancel.IsEnabled = false;
+                page.Convert.IsEnabled = true;
                 page.SessionOutputFileTextBlock.IsEnabled = true;
                 page.SetOutputFileButton.IsEnabled = true;
                 page.InvalidateVisual();

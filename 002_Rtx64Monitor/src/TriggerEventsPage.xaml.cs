@@ -243,7 +243,7 @@ namespace Rtx64Monitor
                         CustomItem = item;
                     }
 
-                    foreach (var child in item.Items.OfType<SortableCheckBox>().AsParallel())
+                    foreach (var child in item.Items.OfType<SortableCheckBox>().ToList())
                     {
                         var eventKind = (MF_EVENT_KIND)child.Tag;
                         child.Content = MonitorEvent.GetEventTypeString((uint)eventKind).Trim();
@@ -488,7 +488,7 @@ namespace Rtx64Monitor
             else
             {
                 MfEventTriggers[(int)MF_EVENT_KIND.CUSTOM_EVENT] = TriggerKinds.Enable;
-                if (TriggerEvents)
+                if ((MainWindow.CurrentPage as TriggerEventsPage)?.TriggerEvents == true)
                 {
                     MainWindow.MonitorSubsystem.SetTriggers(MF_EVENT_KIND.CUSTOM_EVENT,
                         TriggerKinds.Enable);
@@ -537,7 +537,7 @@ namespace Rtx64Monitor
             // Unchecking always clears the custom group slot, even after the individual listed
             // events are unchecked.
             MfEventTriggers[(int)MF_EVENT_KIND.CUSTOM_EVENT] = TriggerKinds.None;
-            if (TriggerEvents)
+            if ((MainWindow.CurrentPage as TriggerEventsPage)?.TriggerEvents == true)
             {
                 MainWindow.MonitorSubsystem.SetTriggers(MF_EVENT_KIND.CUSTOM_EVENT,
                     TriggerKinds.None);
@@ -954,7 +954,7 @@ namespace Rtx64Monitor
                 {
                     // The service is only updated immediately when triggering is on; otherwise the
                     // change is kept locally and applied by the Set command.
-                    if (TriggerEvents)
+                    if ((MainWindow.CurrentPage as TriggerEventsPage)?.TriggerEvents == true)
                     {
                         MainWindow.MonitorSubsystem.SetTriggers(treeViewTag.MonitorEventKind, TriggerKinds.Enable);
                     }
@@ -980,7 +980,7 @@ namespace Rtx64Monitor
             {
                 try
                 {
-                    if (TriggerEvents)
+                    if ((MainWindow.CurrentPage as TriggerEventsPage)?.TriggerEvents == true)
                     {
                         MainWindow.MonitorSubsystem.ResetTriggers(treeViewTag.MonitorEventKind, TriggerKinds.Enable);
                     }
@@ -1418,14 +1418,25 @@ namespace Rtx64Monitor
                 }
             }
 
-            // All triggers are reset before the full array is written, so kinds cleared in the
-            // tree are also cleared in the service rather than left enabled.
-            MainWindow.MonitorSubsystem.ResetAllTriggers();
-            MainWindow.MonitorSubsystem.SetTriggers(MfEventTriggers);
+            try
+            {
+                // All triggers are reset before the full array is written, so kinds cleared in the
+                // tree are also cleared in the service rather than left enabled.
+                MainWindow.MonitorSubsystem.ResetAllTriggers();
+                MainWindow.MonitorSubsystem.SetTriggers(MfEventTriggers);
 
-            // Per-event custom triggers are sent after the general array so they are not cleared
-            // by the reset above.
-            MainWindow.MonitorSubsystem.SetTriggersForCustomEvents(CustEventListBox.CustomTriggers);
+                // Per-event custom triggers are sent after the general array so they are not
+                // cleared by the reset above.
+                MainWindow.MonitorSubsystem.SetTriggersForCustomEvents(CustEventListBox.CustomTriggers);
+            }
+            catch (Exception ex)
+            {
+                // The change is still pending, so Set stays available to try again.
+                TreeViewChanged = true;
+                MessageBox.Show(MainWindow.WindowInstance,
+                                $"Error setting triggers.\n{RTX64Exception.GetExtendedExceptionMessage(ex)}",
+                                Title, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
 
             RTX64Monitor.Extensions.SetIsRunning(e.Command, false);
             this.InvalidateVisual();

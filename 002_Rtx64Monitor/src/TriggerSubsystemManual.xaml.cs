@@ -157,13 +157,11 @@ namespace Rtx64Monitor
         /// </summary>
         private async void StartStopPauseMonitoringCmd_OnExecutedAsync(object sender, ExecutedRoutedEventArgs e)
         {
+            // This is set before the task starts, so a second click finds the command running.
+            e.Command.SetIsRunning(true, e.Parameter);
 
             await Task.Run(() =>
             {
-                // This is set inside the task, so for a short time a second click can slip through
-                // before the flag is on.
-                e.Command.SetIsRunning(true, e.Parameter);
-
                 MonitorSubsystem.MonitorState state = MainWindow.MonitorSubsystem.State;
 
                 var parameter = e.Parameter.ToString().ToLower();

@@ -97,9 +97,9 @@ namespace Rtx64ControlPanel
             // The location stays editable unless the class GUID matches, ignoring case.
             LocationTextBox.IsEnabled = String.Compare(device.ClassGuid, RtxComponentClassId, StringComparison.CurrentCultureIgnoreCase) != 0;
 
-            // Only an exact, case-sensitive match gets the preset address and netmask. Any other
+            // Only a match, ignoring case as above, gets the preset address and netmask. Any other
             // device has both cleared.
-            if (RtxComponentClassId != device.ClassGuid)
+            if (String.Compare(device.ClassGuid, RtxComponentClassId, StringComparison.CurrentCultureIgnoreCase) != 0)
             {
                 Ipv4AddressTextBox.Text = "";
                 NetMaskTextBox.Text = "";
@@ -176,8 +176,8 @@ namespace Rtx64ControlPanel
                 string location = LocationTextBox.Text.Trim();
                 Validate.ValidatePciLocation(location);
 
-                // True only on an exact GUID match. Its negation goes to CreateNetworkInterface.
-                bool isPCIBridge = (device != null) && (RtxComponentClassId == device.ClassGuid);
+                // True on a GUID match, ignoring case. Its negation goes to CreateNetworkInterface.
+                bool isPCIBridge = (device != null) && String.Compare(device.ClassGuid, RtxComponentClassId, StringComparison.CurrentCultureIgnoreCase) == 0;
 
                 NetworkInterface = RoutedCommands.ConfigRtxNetwork.CreateNetworkInterface(FriendlyNameTextBox.Text, DriverNameTextBox.Text,
                      ipv4Address, netmask, deviceInstanceId, 0, 0, !isPCIBridge, 0, 0, "0.0.0.0", location, 64,

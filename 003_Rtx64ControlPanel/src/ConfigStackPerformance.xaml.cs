@@ -67,8 +67,8 @@ namespace Rtx64ControlPanel
                     RoutedCommands.StackTimerIdealProcessorCmd.CanExecute(null, this) ||
                     RoutedCommands.StackPriorityCmd.CanExecute(null, this);
 
-                StackTimerIdealProcessorStackPanel.IsEnabled = RoutedCommands.StackIdealProcessorCmd.CanExecute(null, this);
-                StackTimerIdealProcessorTextBlock.IsEnabled = RoutedCommands.StackIdealProcessorCmd.CanExecute(null, this);
+                StackTimerIdealProcessorStackPanel.IsEnabled = RoutedCommands.StackTimerIdealProcessorCmd.CanExecute(null, this);
+                StackTimerIdealProcessorTextBlock.IsEnabled = RoutedCommands.StackTimerIdealProcessorCmd.CanExecute(null, this);
 
                 StackIdealProcessorStackPanel.IsEnabled = RoutedCommands.StackIdealProcessorCmd.CanExecute(null, this);
 

@@ -32,6 +32,7 @@ namespace Rtx64ControlPanel
                 if (RoutedCommands.ControlSubsystem.StateEx == SubsystemState.Started && IsDebuggerRunning())
                 {
                     Error.DisplayError("The RTX64 Subsystem cannot be restarted while the RTX64 Debugger is running.  Please end the debugging session before restarting the subsystem.");
+                    e.Command.SetIsRunning(false, e.Parameter);
                     return;
                 }
 
@@ -279,7 +280,7 @@ namespace Rtx64ControlPanel
                 {
                     subsystemProgressWorker.CancelAsync();
                     BoundWindow.RestartProgressBar.Visibility = Visibility.Hidden;
-                    CurrentPage.IsEnabled = false;
+                    CurrentPage.IsEnabled = true;
                     BoundWindow.SearchTextBox.IsEnabled = true;
                     BoundWindow.PageFrame.Refresh();
                     CurrentPage.InvalidateVisual();

@@ -252,8 +252,18 @@ namespace Rtx64ControlPanel
                     {
                         homegui.StartStackProgressBar.Visibility = Visibility.Hidden;
                         // The label shows the real stack state, not the requested one, so a
-                        // timeout or failure ends with the actual state.
-                        homegui.StackState = ConfigRtxNetwork.Started ? "started." : "stopped.";
+                        // timeout or failure ends with the actual state. A read that throws while
+                        // the stack changes state counts as not started, as in DoWork.
+                        bool stackstarted;
+                        try
+                        {
+                            stackstarted = ConfigRtxNetwork.Started;
+                        }
+                        catch (Exception)
+                        {
+                            stackstarted = false;
+                        }
+                        homegui.StackState = stackstarted ? "started." : "stopped.";
                     }
                     CurrentPage?.InvalidateVisual();
                     win?.PageFrame.Refresh();

@@ -269,7 +269,9 @@ namespace Rtx64ControlPanel
             PopertiesStackPanel.Visibility = Visibility.Hidden;
 
             UpDateDeviceList();
-            // The handler is attached only after the combo is filled.
+            // The handler is attached only after the combo is filled, and once however often the
+            // page loads.
+            DeviceComboBoxItem.SelectionChanged -= DeviceComboBoxSelectionChanged;
             DeviceComboBoxItem.SelectionChanged += DeviceComboBoxSelectionChanged;
 
 
@@ -451,6 +453,7 @@ namespace Rtx64ControlPanel
                 // interface without any configuration makes index 0 throw, which lands in the
                 // catch below.
                 Ipv4ConfigFirst.Ipv4Configuration = networkInterface.IPv4Configurations[0];
+                Ipv4ConfigFirst.RemoveIPV4Button.Click -= RemoveIPV4Button_Click;
                 Ipv4ConfigFirst.RemoveIPV4Button.Click += RemoveIPV4Button_Click;
 
                 UpdateNumConfigs();
@@ -630,10 +633,12 @@ namespace Rtx64ControlPanel
                 // With the rows shown, there is one row too many for the new count. Example: 3
                 // configurations showed extra rows at 4 and 5. After removal NumConfigs is 2, so
                 // one row is dropped here. The first toggle then removes NumConfigs - 1 = 1 more,
-                // and the second rebuilds one row from configuration [1].
+                // and the second rebuilds one row from configuration [1]. With one configuration
+                // left there is nothing to show, so the rows stay collapsed, as for a new one.
                 PropertyList.Items.RemoveAt(4);
                 ToggleExpandClick(Expand, new RoutedEventArgs());
-                ToggleExpandClick(Expand, new RoutedEventArgs());
+                if (NumConfigsMoreThanOne)
+                    ToggleExpandClick(Expand, new RoutedEventArgs());
             }
 
         }
@@ -2291,7 +2296,7 @@ namespace Rtx64ControlPanel
         private void ManageInterfacesandFiltersPageSizeChanged(object sender, SizeChangedEventArgs e)
         {
             // 325 is left for the rows above and below the property list.
-            this.PropertyList.MaxHeight = e.NewSize.Height - 325;
+            this.PropertyList.MaxHeight = Math.Max(0, e.NewSize.Height - 325);
         }
         #endregion 
 

@@ -292,6 +292,7 @@ namespace Rtx64ControlPanel
             var treeView = sender as TreeView;
             if (treeView == null)
                 return;
+            treeView.Items.Clear();
 
             // Get the currently enabled Events
             var events = RoutedCommands.MonitorSubsystem.GetMonitorEvents(true);

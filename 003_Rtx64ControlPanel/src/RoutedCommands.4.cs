@@ -209,6 +209,7 @@ namespace Rtx64ControlPanel
             if (!fileInfo.Exists)
             {
                 Error.DisplayError($"Unable find to find {RoutedCommands.AnalyzerUtilityPath}");
+                e.Command.SetIsRunning(false, e.Parameter);
                 return;
             }
             // "/log" selects the log capture mode of the analyzer. It arrives in DoWork as
@@ -1064,6 +1065,7 @@ namespace Rtx64ControlPanel
             if (!bool.TryParse(e.Parameter.ToString(), out monitorEnable))
             {
                 Error.DisplayParseError("monitor enable all events", e.Parameter);
+                e.Command.SetIsRunning(false, e.Parameter);
             }
             else
             {
@@ -1140,6 +1142,7 @@ namespace Rtx64ControlPanel
             if (!bool.TryParse(e.Parameter.ToString(), out monitorEnable))
             {
                 Error.DisplayParseError("monitor auto enable", e.Parameter);
+                e.Command.SetIsRunning(false, e.Parameter);
             }
             else
             {

@@ -173,8 +173,16 @@ namespace Rtx64ControlPanel
 					throw new Exception(string.Format("Can not find interface {0}", interfaceName));
 				}
 				// The second parameter identifies which IP configuration to delete from the named
-				// interface.
-				interfaceToRemove.DeleteIPConfiguration(parameters[1]);
+				// interface. A failure also clears the running flag before it reaches the caller.
+				try
+				{
+					interfaceToRemove.DeleteIPConfiguration(parameters[1]);
+				}
+				catch (Exception)
+				{
+					Extensions.SetIsRunning(e.Command, false, e.Parameter);
+					throw;
+				}
 			}
 			InvalidatePage(CurrentPage as ManageInterfacesandFilters);
 			Extensions.SetIsRunning(e.Command, false, e.Parameter);

@@ -449,6 +449,8 @@ namespace Rtx64ControlPanel
                 if (ControlSubsystem.StateEx != SubsystemState.Started)
                 {
                     waitforsubsystem = true;
+                    // A failure left from an earlier start must not end the wait below.
+                    ERRORStartingSubSystem = false;
                     // Starting the subsystem is routed through its own command, using the same
                     // parameter and the window as the target.
                     StartSubsystemCmd.Execute(e.Parameter, sender as UIElement);
@@ -461,19 +463,25 @@ namespace Rtx64ControlPanel
                 var restartStackWorker = new BackgroundWorker {WorkerSupportsCancellation = true};
                 restartStackWorker.DoWork += ( o,  args) =>
                 {
+                    // A failed stop of an earlier restart must not skip this one's start.
+                    _errorStoppingStack = false;
                     if (waitforsubsystem)
                     {
                         /* Wait for subsystem to be available */
                         do
                         {
                             // Waits with no timeout, checking every 200 ms, until the subsystem
-                            // becomes Available.
+                            // becomes Available or its start fails.
                             Thread.Sleep(200);
-                        } while (ControlSubsystem.StateEx != SubsystemState.Started);
+                        } while (ControlSubsystem.StateEx != SubsystemState.Started && !ERRORStartingSubSystem);
 
                         /* No need to monitor progress anymore */
                         if (subsystemProgressWorker.IsBusy)
                             subsystemProgressWorker.CancelAsync();
+                        // The failed start has been reported, and the stack cannot start without
+                        // the subsystem.
+                        if (ERRORStartingSubSystem)
+                            return;
                     }
 
                     // If the subsystem had to be started here and the stack auto-starts with it,

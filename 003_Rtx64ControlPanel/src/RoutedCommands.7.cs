@@ -580,6 +580,7 @@ namespace Rtx64ControlPanel
                 {
                     Error.DisplayException("Error changing the subsystem startup type!", ex);
                 }
+                process.Close();
             }
             InvalidatePage(page, () =>
             {

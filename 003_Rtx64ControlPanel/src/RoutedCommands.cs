@@ -469,13 +469,13 @@ namespace Rtx64ControlPanel
                   WebResponse response = null;
                   try
                   {
-                        // HTTP_PROXY is taken as host and port only; the http scheme is added
-                        // here.
+                        // HTTP_PROXY is host and port, or a full address; the http scheme is
+                        // added when it has none.
                         var proxyString = Environment.GetEnvironmentVariable("HTTP_PROXY");
                         if (!string.IsNullOrEmpty(proxyString))
                         {
                               var proxyCredentialString = Environment.GetEnvironmentVariable("HTTP_PROXY_CREDENTIALS");
-                              var proxyConfig = new WebProxy { Address = new Uri(string.Format("http://{0}", proxyString)) };
+                              var proxyConfig = new WebProxy { Address = new Uri(proxyString.Contains("://") ? proxyString : string.Format("http://{0}", proxyString)) };
                               if (!string.IsNullOrEmpty(proxyCredentialString))
                               {
                                     // HTTP_PROXY_CREDENTIALS is split on ':' as user and password;
@@ -868,6 +868,7 @@ namespace Rtx64ControlPanel
 
                   // remove any rt processes that have exited and any kernel processes
                   var rtProcessListToRemove = new List<RTProcess>();
+                  _rtNalIsRunning = false;
                   foreach (var rtProcess in rtProcessList)
                   {
                         if (rtProcess.HasExited)
@@ -899,10 +900,8 @@ namespace Rtx64ControlPanel
                                     bNal = true;
                               }
                         }
-                        // Overwritten for every real-time process visited, so the value left
-                        // behind reflects the last process that reached this point, not whether
-                        // any of them matched.
-                        _rtNalIsRunning = bNal;
+                        // True once any real-time process visited is the NAL.
+                        _rtNalIsRunning |= bNal;
                         // Hidden processes are only collected here; removal happens after the loop
                         // because the list cannot be changed while it is being enumerated.
                         if (bHide)

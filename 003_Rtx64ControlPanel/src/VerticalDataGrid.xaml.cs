@@ -89,6 +89,9 @@ namespace Rtx64ControlPanel
             InitializeComponent();
 
             Items.CollectionChanged += ItemsOnCollectionChanged;
+            // The property's default collection is one instance shared by every grid, so each
+            // grid starts with its own.
+            Items = new ObservableCollection<VerticalDataGridItem>();
         }
 
         internal ObservableCollection<VerticalDataGridItem> Items
@@ -96,6 +99,7 @@ namespace Rtx64ControlPanel
             get => (ObservableCollection<VerticalDataGridItem>)GetValue(ItemsProperty);
             set
             {
+                Items.CollectionChanged -= ItemsOnCollectionChanged;
                 SetValue(ItemsProperty, value);
                 Items.CollectionChanged += ItemsOnCollectionChanged;
             }
@@ -255,9 +259,14 @@ namespace Rtx64ControlPanel
 
                 if (lableItem != null)
                 {
-                    // Clicking the header also commits and closes this row's editor.
-                    lableItem.MouseUp += (s, a) =>
+                    // Clicking the header also commits and closes this row's editor. The handler
+                    // is used once, and does nothing when that editor is already closed.
+                    MouseButtonEventHandler headerMouseUp = null;
+                    headerMouseUp = (s, a) =>
                     {
+                        lableItem.MouseUp -= headerMouseUp;
+                        if (!host.Children.Contains((UIElement)editItem))
+                            return;
                         CellEditEnding?.Invoke(host, new DataGridCellEditEndingEventArgs(null, null, editItem as FrameworkElement, DataGridEditAction.Commit));
                         host.Children.Remove((UIElement)editItem);
                         BuildDisplayItem(item, host);
@@ -265,6 +274,7 @@ namespace Rtx64ControlPanel
                         LastHost = null;
                         LastEditElement = null;
                     };
+                    lableItem.MouseUp += headerMouseUp;
                 }
 
             };
@@ -312,6 +322,8 @@ namespace Rtx64ControlPanel
                         {
                             if (item.Header is UIElement headerItem)
                             {
+                                // A header element is taken from the row of the previous rebuild.
+                                (LogicalTreeHelper.GetParent(headerItem) as System.Windows.Controls.Panel)?.Children.Remove(headerItem);
                                 itemRow.Children.Add(headerItem);
                                 Grid.SetColumn(headerItem, 0);
                             }

@@ -226,9 +226,7 @@ namespace Rtx64ControlPanel
             uint ok;
             if (!uint.TryParse(strToSet, out ok))
             {
-                // The message shown for a bad fragment timeout uses the ARP entries wording and
-                // range.
-                Error.DisplayRangeError("max arp entries", 1, uint.MaxValue, " entries");
+                Error.DisplayRangeError("IP Fragment Timeout", 1, uint.MaxValue, "");
                 IpFragTimeoutTextBox.Text = RoutedCommands.ConfigRtxNetwork.IpFragmentTimeout.ToString();
                 return;
             }

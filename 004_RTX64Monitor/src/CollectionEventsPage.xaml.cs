@@ -215,16 +215,19 @@ namespace Rtx64Monitor {
             // flag keeps it.
             bool temporary = _ignoreCheck;
             _ignoreCheck = true;
-            MF_EVENT_KIND[] currentCollectedEvents;
             try {
-                currentCollectedEvents = MainWindow.MonitorSubsystem.GetMonitorEvents( false );
-            } catch( Exception ) {
-                // Retries with the other argument if the first query throws. A second failure
-                // propagates.
-                currentCollectedEvents = MainWindow.MonitorSubsystem.GetMonitorEvents( true );
+                MF_EVENT_KIND[] currentCollectedEvents;
+                try {
+                    currentCollectedEvents = MainWindow.MonitorSubsystem.GetMonitorEvents( false );
+                } catch( Exception ) {
+                    // Retries with the other argument if the first query throws. A second failure
+                    // propagates, after the flag is restored.
+                    currentCollectedEvents = MainWindow.MonitorSubsystem.GetMonitorEvents( true );
+                }
+                UpdateEventEnableTree( currentCollectedEvents, EventTree );
+            } finally {
+                _ignoreCheck = temporary;
             }
-            UpdateEventEnableTree( currentCollectedEvents, EventTree );
-            _ignoreCheck = temporary;
         }
 
         /// <summary>

@@ -17,6 +17,7 @@ namespace Rtx64Monitor
             var wpfBitmap = Imaging.CreateBitmapSourceFromHBitmap(hBitmap, System.IntPtr.Zero, Int32Rect.Empty,
                                                                   BitmapSizeOptions.FromEmptyOptions());
             NativeMethods.DeleteObject(hBitmap);
+            bitmap.Dispose();
             return wpfBitmap;
         }
 

@@ -358,6 +358,7 @@ namespace Rtx64Monitor
 						int num1 = (int) MessageBox.Show((Window) this, string.Format("{0}\n{1}", (object) "Error opening Control Panel", (object) MainWindow.GetExtendedExceptionMessage(ex)), this.Title, MessageBoxButton.OK, MessageBoxImage.Hand);
 					}));
 				}
+				process.Close();
 			});
 			// Runs as soon as Start returns. If the Control Panel window does not exist yet,
 			// nothing is brought forward.

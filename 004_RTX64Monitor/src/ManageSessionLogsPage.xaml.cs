@@ -93,6 +93,7 @@ namespace Rtx64Monitor
                                             "\n\n{1}",
                        sessionOutputFile,
                        MainWindow.GetExtendedExceptionMessage(ex));
+                eventReader.CloseData();
                 return;
             }
 
@@ -125,7 +126,7 @@ namespace Rtx64Monitor
                                               // Construct the new file name.
                             string nextLogFile = Path.Combine(sessionOutputFileInfo.DirectoryName,
                                                                     String.Format("{0}.{1}{2}",
-                                                                     sessionOutputFileInfo.Name.Replace(sessionOutputFileInfo.Extension, ""),
+                                                                     Path.GetFileNameWithoutExtension(sessionOutputFileInfo.Name),
                                                                      fileCount,
                                                                      sessionOutputFileInfo.Extension));
                             try
@@ -162,8 +163,8 @@ namespace Rtx64Monitor
         }
 
         /// <summary>
-        /// Runs after every conversion, including failed or cancelled ones, so the output file is
-        /// opened even when ErrorString is set.
+        /// Runs after every conversion, including failed or cancelled ones; the output file is
+        /// opened only when the conversion ended without an error or a cancel.
         /// </summary>
         private static void _worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
@@ -187,7 +188,8 @@ namespace Rtx64Monitor
             };
             try
             {
-                notepadProcess.Start();
+                if (string.IsNullOrEmpty(ErrorString) && !((BackgroundWorker) sender).CancellationPending)
+                    notepadProcess.Start();
             }
             catch (Exception launchex)
             {
@@ -548,7 +550,8 @@ namespace Rtx64Monitor
             {
                 Worker.CancelAsync();
             }
-            Convert.IsEnabled = true;
+            // A conversion that is still stopping keeps Convert off until it completes.
+            Convert.IsEnabled = !Worker.IsBusy;
         }
 
         public void UpdateUserInterface()

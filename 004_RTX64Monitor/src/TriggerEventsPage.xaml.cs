@@ -88,7 +88,7 @@ namespace Rtx64Monitor
                 TriggerEventTreeView = TreeFactory.CreateSortableTreeViewItems(true);
 
                 // Only groups that have children get header and child handlers.
-                foreach (var treeViewItem in TriggerEventTreeView.AsParallel()
+                foreach (var treeViewItem in TriggerEventTreeView.ToList()
                                                                  .Select(treeViewItem => new
                                                                  {
                                                                          treeViewItem,
@@ -124,7 +124,7 @@ namespace Rtx64Monitor
 
                     foreach (
                         var mfEventCheckBoxes in
-                            treeViewItem.Items.OfType<SortableCheckBox>().AsParallel())
+                            treeViewItem.Items.OfType<SortableCheckBox>().ToList())
                     {
                         var mfEventKind = (MF_EVENT_KIND) mfEventCheckBoxes.Tag;
                         mfEventCheckBoxes.Content = MonitorEvent.GetEventTypeString((UInt32) mfEventKind).Trim();
@@ -317,9 +317,9 @@ namespace Rtx64Monitor
 
                 // The subsystem is only told when "Use trigger events" is checked. Otherwise only
                 // the local array changes, and UseTriggerEventsCheckBoxChecked sends it later.
-                if (UseTriggerEventsCheckBox.IsChecked != null)
+                if (((TriggerEventsPage) MainWindow.CurrentPage).UseTriggerEventsCheckBox.IsChecked != null)
                 {
-                    if (UseTriggerEventsCheckBox.IsChecked.Value)
+                    if (((TriggerEventsPage) MainWindow.CurrentPage).UseTriggerEventsCheckBox.IsChecked.Value)
                     {
                         MainWindow.MonitorSubsystem.SetTriggers(MF_EVENT_KIND.MfEventCustEvent, TriggerKinds.OneShot);
                     }
@@ -363,9 +363,11 @@ namespace Rtx64Monitor
             MfEventTriggers[(int) MF_EVENT_KIND.MfEventCustEvent] = TriggerKinds.None;
             // Same rule as in CustomHeaderOnChecked: the local value always changes, and the
             // subsystem only while triggering is in use.
-            if (UseTriggerEventsCheckBox.IsChecked != null)
+            // The tree and its handlers are static and belong to the page that built it, so the
+            // check box is read from the page now shown.
+            if (((TriggerEventsPage) MainWindow.CurrentPage).UseTriggerEventsCheckBox.IsChecked != null)
             {
-                if (UseTriggerEventsCheckBox.IsChecked.Value)
+                if (((TriggerEventsPage) MainWindow.CurrentPage).UseTriggerEventsCheckBox.IsChecked.Value)
                 {
                     MainWindow.MonitorSubsystem.SetTriggers(MF_EVENT_KIND.MfEventCustEvent, TriggerKinds.None);
                 }
@@ -715,7 +717,9 @@ namespace Rtx64Monitor
                 {
                     try
                     {
-                        if (UseTriggerEventsCheckBox.IsChecked == true)
+                        // The tree and its handlers are static and belong to the page that built
+                        // it, so the check box is read from the page now shown.
+                        if (((TriggerEventsPage) MainWindow.CurrentPage).UseTriggerEventsCheckBox.IsChecked == true)
                         {
                             MainWindow.MonitorSubsystem.SetTriggers(treeViewData.MonitorEventKind, TriggerKinds.OneShot);
                         }
@@ -741,7 +745,7 @@ namespace Rtx64Monitor
                 {
                     try
                     {
-                        if (UseTriggerEventsCheckBox.IsChecked == true)
+                        if (((TriggerEventsPage) MainWindow.CurrentPage).UseTriggerEventsCheckBox.IsChecked == true)
                         {
                             MainWindow.MonitorSubsystem.ResetTriggers(treeViewData.MonitorEventKind,
                                                                       TriggerKinds.OneShot);
@@ -939,7 +943,9 @@ namespace Rtx64Monitor
                 if (treeViewItem != null)
                 {
                     var childrenCount = treeViewItem.Items.Count;
-                    if (childrenCount > 0)
+                    // The custom group is skipped as in UpdateEventEnableEventTree: its only child
+                    // is the list box, so the count would always uncheck its header.
+                    if (childrenCount > 0 && !item.Equals(CustomItem))
                     {
                         var groupNumberEnabled = 0;
 

@@ -48,7 +48,8 @@ namespace BootConfigurationData
         {
             get
             {
-                new object();
+                // One thread fills the map while others wait, so none sees it half built.
+                lock (guidLookUp)
                 if (_GuidDict == null)
                 {
                     _GuidDict = new Dictionary<string, string>();
@@ -71,7 +72,8 @@ namespace BootConfigurationData
         {
             get
             {
-                new object();
+                // One thread fills the map while others wait, so none sees it half built.
+                lock (guidLookUp)
                 if (_GuidNameDict == null)
                 {
                     _GuidNameDict = new Dictionary<string, string>();

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Principal;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using System.Security.Permissions;
 
@@ -259,13 +260,18 @@ namespace RTX64Config
                     }
                     catch(Exception ex)
                     {
-                        Console.WriteLine(String.Format("Error executing {0}", cmd.Name));
+                        // The elevated copy's console is hidden, so its error goes to TempFile
+                        // for the parent to print, replacing any older output.
+                        TextWriter output = RelaunchedAsAdministrator ? File.CreateText(TempFile) : Console.Out;
+                        output.WriteLine(String.Format("Error executing {0}", cmd.Name));
                         do
                         {
-                            Console.WriteLine(ex.Message);
+                            output.WriteLine(ex.Message);
                             ex = ex.InnerException;
                         } 
                         while (ex != null);
+                        if (RelaunchedAsAdministrator)
+                            output.Close();
                         // Commands after a failing one are not run. The count includes only the
                         // commands before it.
                         return numProcessed;
@@ -309,7 +315,9 @@ namespace RTX64Config
 
                 if (current.Contains(" "))
                 {
-                    builder.AppendFormat(" \"{0}\"", current.Replace("\"", "\"\""));
+                    // Backslashes before the closing quote are doubled, so a path such as
+                    // "C:\a b\" does not escape that quote.
+                    builder.AppendFormat(" \"{0}\"", Regex.Replace(current.Replace("\"", "\"\""), @"(\\+)$", "$1$1"));
                 }
                 else
                 {
@@ -336,6 +344,9 @@ namespace RTX64Config
 
             try
             {
+                // An output file left by an earlier run is deleted first, so a child that writes
+                // none is reported as an error rather than shown that old output.
+                File.Delete(TempFile);
                 child.Start();
                 // The wait is 600000 ms, which is ten minutes. TempFile is read only if the child
                 // exits within that time; on timeout nothing is printed.
@@ -345,6 +356,7 @@ namespace RTX64Config
                     string output = r.ReadToEnd();
                     r.Close();
                     Console.WriteLine(output);
+                    child.Close();
                 }
                 else
                     child.Close();

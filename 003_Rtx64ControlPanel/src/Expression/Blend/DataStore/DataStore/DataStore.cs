@@ -41,7 +41,7 @@ namespace Expression.Blend.DataStore.DataStore
             foreach (WeakReference r in registrar)
             {
                 if (r.IsAlive)
-                    ((DataStore)r.Target).FirePropertyChanged(property);
+                    (r.Target as DataStore)?.FirePropertyChanged(property);
             }
         }
 
@@ -96,6 +96,7 @@ namespace Expression.Blend.DataStore.DataStore
 
             catch (Exception)
             {
+                DataStoreGlobalStorage.Singleton.Loading = false;
             }
         }
     }
