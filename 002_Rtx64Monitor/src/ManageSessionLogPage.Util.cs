@@ -47,8 +47,8 @@ namespace Rtx64Monitor
         /// <summary>
         /// FolderBrowserDialog has no title property. This is posted with BeginInvoke before
         /// ShowDialog, so it runs once the modal dialog is pumping messages. A timer then renames
-        /// every window in this process whose title differs from the main window's title. It keeps polling
-        /// every 500 ms for up to 5 seconds or until a rename happens.
+        /// every window in this process whose title differs from the main window's title. It
+        /// keeps polling every 500 ms for up to 5 seconds or until a rename happens.
         /// </summary>
         private void ChangeFolderBrowserBoxTitle(string title)
         {

@@ -62,6 +62,20 @@ namespace Rtx64ControlPanel
                 }
             }
 
+            // Reading Started can throw while the stack is changing state. That is treated as
+            // "not started", which counts as done for a stop request.
+            bool StackStarted()
+            {
+                try
+                {
+                    return ConfigRtxNetwork.Started;
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            }
+
             // The handlers are attached only once. Without this guard every click would add
             // another set, and each progress report and completion would run once per earlier
             // click.
@@ -209,18 +223,7 @@ namespace Rtx64ControlPanel
                             // The elapsed time is measured from after the helper thread finished,
                             // so the total wait can be longer than StackTimeout.
                             bool TimeOut = (DateTime.Now - start > thestacktimeout);
-                            bool stackstarted;
-                            try
-                            {
-                                // Reading Started can throw while the stack is changing state.
-                                // That is treated as "not started", which counts as done for a
-                                // stop request.
-                                stackstarted = ConfigRtxNetwork.Started;
-                            }
-                            catch (Exception)
-                            {
-                                stackstarted = false;
-                            }
+                            bool stackstarted = StackStarted();
                             // True when the observed state equals the requested one, meaning the
                             // stack has reached the new state.
                             bool stacknotready = (stackstarted == workerData.Starting);
@@ -252,18 +255,8 @@ namespace Rtx64ControlPanel
                     {
                         homegui.StartStackProgressBar.Visibility = Visibility.Hidden;
                         // The label shows the real stack state, not the requested one, so a
-                        // timeout or failure ends with the actual state. A read that throws while
-                        // the stack changes state counts as not started, as in DoWork.
-                        bool stackstarted;
-                        try
-                        {
-                            stackstarted = ConfigRtxNetwork.Started;
-                        }
-                        catch (Exception)
-                        {
-                            stackstarted = false;
-                        }
-                        homegui.StackState = stackstarted ? "started." : "stopped.";
+                        // timeout or failure ends with the actual state.
+                        homegui.StackState = StackStarted() ? "started." : "stopped.";
                     }
                     CurrentPage?.InvalidateVisual();
                     win?.PageFrame.Refresh();
