@@ -44,10 +44,10 @@ namespace BootConfigurationData
             {
                 BcdStore store = new BcdStore(MgrScope, "");
 
-                ManagementBaseObject _GetObject;
+                ManagementBaseObject bcdObject;
                 try
                 {
-                    store.OpenObject(guid, out _GetObject);
+                    store.OpenObject(guid, out bcdObject);
                 }
                 catch (Exception)
                 {
@@ -57,7 +57,7 @@ namespace BootConfigurationData
 
                 // OpenObject may also complete without throwing yet leave the object null. That
                 // case counts as not found as well.
-                if (_GetObject != null)
+                if (bcdObject != null)
                 {
                     // this guid entry exists
                     return true;
@@ -80,74 +80,73 @@ namespace BootConfigurationData
 
             try
             {
-                BcdObject BootMgrDrv = null;
+                BcdObject bootManager = null;
                 {
-                    string BootMgrGuid;
-                    // If the alias is absent, TryGetValue leaves BootMgrGuid null and IsValidGuid
+                    string bootManagerGuid;
+                    // If the alias is absent, TryGetValue leaves bootManagerGuid null and IsValidGuid
                     // returns false. A missing alias therefore surfaces as the exception below
                     // rather than as a null reference.
-                    BootConfigManager.GuidNameDict.TryGetValue("{bootmgr}", out BootMgrGuid);
+                    BootConfigManager.GuidNameDict.TryGetValue("{bootmgr}", out bootManagerGuid);
 
-                    if (!IsValidGuid(BootMgrGuid))
+                    if (!IsValidGuid(bootManagerGuid))
                     {
                         throw new RTX64Exception("Failed to get boot manager!");
                     }
 
-                    BootMgrDrv = new BcdObject(MgrScope, BootMgrGuid, String.Empty);
-                    if (BootMgrDrv == null)
+                    bootManager = new BcdObject(MgrScope, bootManagerGuid, String.Empty);
+                    if (bootManager == null)
                     {
                         throw new RTX64Exception("Failed to get boot manager!");
                     }
                 }
 
                 //get boot entry GUIDs
-                ManagementBaseObject _BootEntryElementSetting;
-                // 0x24000001 is the boot manager's display-order element. Its format digit 4 marks
+                ManagementBaseObject displayOrder;
+                // The boot manager's display-order element (0x24000001): its format digit 4 marks
                 // an object list, whose Ids property holds the entry GUIDs as a string array.
                 // Entries are printed in exactly that order.
-                BootMgrDrv.GetElement(0x24000001u, // BcdBootMgrObjectList_DisplayOrder
-                                      out _BootEntryElementSetting);
-                if (_BootEntryElementSetting == null)
+                bootManager.GetElement((uint)BCDConstants.BcdBootMgrElementTypes.BcdBootMgrObjectList_DisplayOrder,
+                                       out displayOrder);
+                if (displayOrder == null)
                 {
                     throw new RTX64Exception("Failed to get boot display manager order!");
                 }
                 // A missing Ids property or a null value throws here. The outer catch then turns
                 // it into the combined failure message.
-                foreach (string Guid in (string[])_BootEntryElementSetting.Properties["Ids"].Value)
+                foreach (string entryGuid in (string[])displayOrder.Properties["Ids"].Value)
                 {
                     // use each GUID to get related elements
-                    BcdObject OsDrv = new BcdObject(MgrScope, Guid, String.Empty);
-                    if (OsDrv == null)
+                    BcdObject bootEntry = new BcdObject(MgrScope, entryGuid, String.Empty);
+                    if (bootEntry == null)
                     {
                         throw new RTX64Exception("Failed to get boot entry!");
                     }
 
-                    ManagementBaseObject _OsElementSetting;
-                    // 0x12000004 is the shared library description string. Unlike the loader
-                    // elements below, an exception here is not caught per entry, so it aborts the
-                    // whole list.
-                    bool hasGetContent = OsDrv.GetElement(0x12000004u, // BcdLibraryString_Description
-                                                          out _OsElementSetting);
+                    ManagementBaseObject element;
+                    // The shared library description string. Unlike the loader elements below, an
+                    // exception here is not caught per entry, so it aborts the whole list.
+                    bool hasGetContent = bootEntry.GetElement((uint)BCDConstants.BcdLibraryElementTypes.BcdLibraryString_Description,
+                                                              out element);
                     if (hasGetContent)
                     {
                         // The description is printed first and without a label, heading the
                         // entry's block.
-                        sb.AppendLine(_OsElementSetting.GetPropertyValue("String").ToString());
+                        sb.AppendLine(element.GetPropertyValue("String").ToString());
                     }
 
                     // Enum.GetValues returns the members sorted by unsigned value, so settings
                     // print in element-code order whatever their declaration order. Every member
                     // added to the enum is queried for every entry.
-                    foreach (BootConfiguration.BcdOSLoaderElementTypes type in Enum.GetValues(typeof(BootConfiguration.BcdOSLoaderElementTypes)))
+                    foreach (BcdOSLoaderElementTypes type in Enum.GetValues(typeof(BcdOSLoaderElementTypes)))
                     {
 
                         try
                         {
-                            hasGetContent = OsDrv.GetElement((uint)type, out _OsElementSetting);
+                            hasGetContent = bootEntry.GetElement((uint)type, out element);
                         }
                         catch
                         {
-                            // for some element names defined in BcdOSLoaderElementTypes, OsDrv->GetElement returns a ManagementException,
+                            // for some element names defined in BcdOSLoaderElementTypes, bootEntry.GetElement returns a ManagementException,
                             // as most of these element values are empty, continue to catch the exception here
                             hasGetContent = false;
                         }
@@ -156,7 +155,7 @@ namespace BootConfigurationData
                         {
                             // a element returns two properites - Element & properties, 
                             // but element has no value and properties has value
-                            foreach (PropertyData property in _OsElementSetting.Properties)
+                            foreach (PropertyData property in element.Properties)
                             {
                                 // Object-typed properties, such as the embedded element itself,
                                 // are skipped before the name test.
@@ -187,7 +186,7 @@ namespace BootConfigurationData
                                         // right.
                                         sb.AppendLine(String.Format("{0,-20} {1}",
                                                                     elementName,
-                                                                    _OsElementSetting.GetPropertyValue(property.Name).ToString()));
+                                                                    element.GetPropertyValue(property.Name).ToString()));
                                         // This gives at most one line per element, even if both a
                                         // String and an Integer property were present.
                                         break;
@@ -362,7 +361,7 @@ namespace BootConfigurationData
             /// <summary>
             /// 620757091,        Integer    
             /// </summary>
-            BcdOSLoaderBoolean_ProcessorConfigurationFlags = 0x25000063,        //ProcessorConfigurationFlags
+            BcdOSLoaderInteger_ProcessorConfigurationFlags = 0x25000063,        //ProcessorConfigurationFlags
 
             /// <summary>
             /// 637534308,        Boolean      
@@ -382,7 +381,7 @@ namespace BootConfigurationData
             /// <summary>
             /// 637534320,        Boolean              
             /// </summary>
-            BcdOSLoaderInteger_UseFirmwarePciSettings = 0x26000070,     // UseFirmwarePciSettings
+            BcdOSLoaderBoolean_UseFirmwarePciSettings = 0x26000070,     // UseFirmwarePciSettings
 
             /// <summary>
             /// 620757105,        Integer                
