@@ -167,14 +167,14 @@ namespace Tests
             File.Delete("RTX64ConfigElevatedOutput.txt");
             try
             {
-                var (exitCode, output) = Run("***Launched_From_NonAdmin***", "/BootConfiguration");
+                var (exitCode, output) = Run(Program.LaunchedFromNonAdmin, "/BootConfiguration");
 
                 Assert.Equal(0, exitCode);
                 Assert.Equal(string.Empty, output);
                 Assert.Contains("Windows 10 with the real-time subsystem", File.ReadAllText("RTX64ConfigElevatedOutput.txt"));
 
                 // A failing command's error replaces the earlier output instead of being lost.
-                (exitCode, output) = Run("***Launched_From_NonAdmin***", "/BootConfiguration", "{00000000-0000-0000-0000-000000000000}");
+                (exitCode, output) = Run(Program.LaunchedFromNonAdmin, "/BootConfiguration", "{00000000-0000-0000-0000-000000000000}");
 
                 Assert.Equal(1, exitCode);
                 Assert.Equal(string.Empty, output);

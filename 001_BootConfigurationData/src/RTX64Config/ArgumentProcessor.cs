@@ -214,9 +214,9 @@ namespace RTX64Config
                 CommandEntry cmd = ca.Command;
                 if(cmd.HelpRequest)
                 {
-                    Console.WriteLine(String.Format("{0}", cmd.Name));
+                    Console.WriteLine(cmd.Name);
                     Console.WriteLine();
-                    Console.WriteLine(String.Format("{0}", cmd.Help));
+                    Console.WriteLine(cmd.Help);
                 }
                 else
                 {   try
@@ -285,12 +285,12 @@ namespace RTX64Config
             if (numProcessed < 1)
             {
                 Console.WriteLine();
-                Console.WriteLine(String.Format("{0}", "Valid arguments:"));
+                Console.WriteLine("Valid arguments:");
                 Console.WriteLine();
                 foreach (ArgumentProcessor.CommandEntry cmd in Commands.Comands.Where(cmd => cmd.Visible).OrderBy(cmd => cmd.Group).ThenBy(cmd => cmd.Name))
-                    Console.WriteLine(String.Format("{0}", cmd.Name));
+                    Console.WriteLine(cmd.Name);
                 Console.WriteLine();
-                Console.WriteLine(String.Format("{0}", "For detail help type /? argument"));
+                Console.WriteLine("For detail help type /? argument");
             }
 
             return numProcessed;
@@ -307,7 +307,7 @@ namespace RTX64Config
 
             string[] parentArgs = Environment.GetCommandLineArgs();
 
-            builder.Append("***Launched_From_NonAdmin***");
+            builder.Append(Program.LaunchedFromNonAdmin);
 
             for (int i = 1; i < parentArgs.Length; ++i)
             {
@@ -364,7 +364,7 @@ namespace RTX64Config
             catch (Exception ex)
             {
                 StringBuilder b = new StringBuilder();
-                b.AppendLine(String.Format("{0}", "Error trying to elevate"));
+                b.AppendLine("Error trying to elevate");
                 do
                 {
                     b.AppendLine(ex.Message);
