@@ -27,7 +27,7 @@ namespace BootConfigurationData
                 {
                     // Raw WMI query root
                     ConnectionOptions options = new ConnectionOptions();
-                    options.Impersonation = System.Management.ImpersonationLevel.Impersonate;
+                    options.Impersonation = ImpersonationLevel.Impersonate;
                     options.EnablePrivileges = true;
                     _MgrScope = new ManagementScope(WMIRoot, options);
                 }
@@ -184,14 +184,12 @@ namespace BootConfigurationData
                         string.Compare(Name, "BcdLibraryObjectList_RecoverySequence") == 0)
                     {
                         // Just clean up the GUID to a GUID with a defined DefinedId (from BootConfigManager)
-                        int ll = lists.Length;
-                        string[] guids = new string[ll];
-                        for (int i = 0; i < ll; i++)
+                        string[] guids = new string[lists.Length];
+                        for (int i = 0; i < lists.Length; i++)
                         {
-                            string key = lists[i];
                             // Ids found in GuidDict are swapped for their store name; unknown ids
                             // are kept as they are, so the array length always matches the input.
-                            if (BootConfigManager.GuidDict.TryGetValue(key, out bcdStoreName))
+                            if (BootConfigManager.GuidDict.TryGetValue(lists[i], out bcdStoreName))
                             {
                                 guids[i] = bcdStoreName;
                             }
@@ -272,19 +270,19 @@ namespace BootConfigurationData
                 // through to the string branch.
                 if (type == typeof(string[]))
                 {
-                    return GetFormattedString(Data as string[]);
+                    return GetFormattedString(data as string[]);
                 }
                 else if (type == typeof(ManagementBaseObject))
                 {
-                    return GetFormattedString(Data as ManagementBaseObject);
+                    return GetFormattedString(data as ManagementBaseObject);
                 }
                 else if (type == typeof(BcdObject))
                 {
-                    return GetFormattedString(Data as BcdObject);
+                    return GetFormattedString(data as BcdObject);
                 }
                 else
                 {
-                    return GetFormattedString(Data.ToString());
+                    return GetFormattedString(data.ToString());
                 }
             }
             // A null Data gives an empty line, which the parent then skips.
@@ -296,7 +294,7 @@ namespace BootConfigurationData
             // Indent is Level * IndentSize spaces; for example, level 2 gives 6 spaces and level 0
             // gives none.
             string indent = Level > 0 ?
-                    string.Format(@"{0}", string.Empty.PadLeft(Level * IndentSize)) :
+                    string.Empty.PadLeft(Level * IndentSize) :
                     string.Empty;
             StringBuilder builder = new StringBuilder();
 

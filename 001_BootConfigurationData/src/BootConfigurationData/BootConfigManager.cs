@@ -55,9 +55,7 @@ namespace BootConfigurationData
                     _GuidDict = new Dictionary<string, string>();
                     for (int i = 0; i < guidLookUp.GetLength(0); i++)
                     {
-                        string Guid = guidLookUp[i, 0];
-                        string GuidName = guidLookUp[i, 1];
-                        _GuidDict.Add(Guid, GuidName);
+                        _GuidDict.Add(guidLookUp[i, 0], guidLookUp[i, 1]);
                     }
                 }
                 return _GuidDict;
@@ -79,9 +77,7 @@ namespace BootConfigurationData
                     _GuidNameDict = new Dictionary<string, string>();
                     for (int i = 0; i < guidLookUp.GetLength(0); i++)
                     {
-                        string Guid = guidLookUp[i, 0];
-                        string GuidName = guidLookUp[i, 1];
-                        _GuidNameDict.Add(GuidName, Guid);
+                        _GuidNameDict.Add(guidLookUp[i, 1], guidLookUp[i, 0]);
                     }
                 }
                 return _GuidNameDict;
