@@ -175,8 +175,7 @@ namespace Rtx64Monitor
                     // indeterminate, so counting stops early.
                     if (checkedCount > 0 && unCheckedCount > 0)
                     {
-                        var test = (CheckBox) headerItem.Header;
-                        test.IsChecked = null;
+                        ((CheckBox) headerItem.Header).IsChecked = null;
                         return;
                     }
                 }
@@ -251,7 +250,7 @@ namespace Rtx64Monitor
                         child.Cursor = Cursors.Hand;
                         // The raw event kind tag is replaced by TreeViewData, which also carries
                         // the owning group so a child can update its group header.
-                        child.Tag = new TreeViewData(item, (MF_EVENT_KIND)child.Tag);
+                        child.Tag = new TreeViewData(item, eventKind);
                         child.Checked += EventTreeViewItemChecked;
                         child.Unchecked += EventTreeViewItemChecked;
                     }
@@ -286,7 +285,7 @@ namespace Rtx64Monitor
                     _customEventListBox =
                         new CustEventListBox
                         {
-                            Margin = new System.Windows.Thickness(-1),
+                            Margin = new Thickness(-1),
                             Tag = SetTriggerButton
                         };
 
@@ -961,8 +960,8 @@ namespace Rtx64Monitor
 
                     var index = (int)treeViewTag.MonitorEventKind;
                     MfEventTriggers[index] = TriggerKinds.Enable;
-                    RTX64Monitor.Properties.Settings.Default.EventTriggerValues[index] =
-                        string.Format("{0}", MfEventTriggers[index]);
+                    Settings.Default.EventTriggerValues[index] =
+                        MfEventTriggers[index].ToString();
                 }
                 catch (Exception ex)
                 {
@@ -987,8 +986,8 @@ namespace Rtx64Monitor
 
                     var index = (int)treeViewTag.MonitorEventKind;
                     MfEventTriggers[index] = TriggerKinds.None;
-                    RTX64Monitor.Properties.Settings.Default.EventTriggerValues[index] =
-                        string.Format("{0}", MfEventTriggers[index]);
+                    Settings.Default.EventTriggerValues[index] =
+                        MfEventTriggers[index].ToString();
                 }
                 catch (Exception ex)
                 {
@@ -1293,7 +1292,7 @@ namespace Rtx64Monitor
             // The custom events group has no child check boxes counted in the loop above, so its
             // state is folded in here as one extra active trigger when the saved group flag is
             // set.
-            if (RTX64Monitor.Properties.Settings.Default.CustomEventsGroup != 0)
+            if (Settings.Default.CustomEventsGroup != 0)
             {
                 activeTriggers++;
             }

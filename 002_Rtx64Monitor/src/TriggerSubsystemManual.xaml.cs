@@ -79,7 +79,7 @@ namespace Rtx64Monitor
                     ((long)triggerEventId & 1L) != 0);
 
             var hasTriggersVisibility = hasTriggers ? Visibility.Visible : Visibility.Hidden;
-            TriggerStatus.SafeSetProperty("Visibility", (object)hasTriggersVisibility);
+            TriggerStatus.SafeSetProperty("Visibility", hasTriggersVisibility);
         }
 
         private void PageSizeChanged(object sender, SizeChangedEventArgs e)
