@@ -1,954 +1,720 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
-using System.Windows.Input;
-using System.Threading;
 using System.ComponentModel;
-
-
-using IntervalZero.RTX64.Control;
-using IntervalZero.RTX64.Config;
-using IntervalZero.RTX64.Utility;
-
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using RegistryMonitor;
+using Rtx64ControlPanel.Properties;
+using IZ = IntervalZero.RTX64.Config;
+using Image = System.Windows.Controls.Image;
+using MessageBox = System.Windows.MessageBox;
+using Orientation = System.Windows.Controls.Orientation;
+using TextBlock = System.Windows.Controls.TextBlock;
+using Timer = System.Timers.Timer;
 
 namespace Rtx64ControlPanel
 {
-    public static partial class RoutedCommands
+    /// <summary>
+    ///     The main window of the RTX64 application.
+    /// </summary>
+    public partial class MainWindow : Window
     {
-        #region StackCommands
         /// <summary>
-        /// This is: Execution handler for StackCmd
-        ///          Start or stop the real-time TCP/IP stack, starting the RTX subsystem first if needed
-        /// Paramater:  "" to start stack, any other value to stop stack
+        ///     The name of the mutex for this particular application on this system.
         /// </summary>
-        private static void __StartStopStackExecuted__(object sender, ExecutedRoutedEventArgs e)
+        private const string MutextName = "RTX64ControlPanelMutex";
+
+        /// <summary>
+        ///     The single instance mutex for this particular RTX64 control manager.
+        /// </summary>
+        internal static Mutex SingleInstanceMutex;
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="MainWindow"/> class.
+        /// </summary>
+        public MainWindow()
         {
-            // The running flag is set before any validation, so every exit path further down has
-            // to clear it again, either directly or in RunWorkerCompleted.
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            bool stackstart;
-            bool startsubsystem;
-            bool stackstartingflagnotset = false;
-            MainWindow win = sender as MainWindow; 
-
-            e.Handled = true;
-            // A null or empty parameter requests a start. Any other value, such as "stop",
-            // requests a stop.
-            startsubsystem = string.IsNullOrEmpty(e.Parameter?.ToString());
-            stackstart = false;
-            error = false;
-
-            if (startsubsystem)
+            InitializeComponent();
+            // BringToFront searches for a window by this exact title, so a second instance only
+            // finds the first while both build the same string.
+            Title = string.Format("{0} Control Panel", "RTX64 3.7");
+            try
             {
-                // A stop request never starts the subsystem. A start request triggers a subsystem
-                // start only when the subsystem is not already running.
-                if (ControlSubsystem.StateEx != SubsystemState.Started)
+                SingleInstanceMutex = new Mutex(false, MutextName);
+                // WaitOne(0) tries once without blocking. It returns false at once when another
+                // instance already owns the mutex.
+                if (!SingleInstanceMutex.WaitOne(0))
                 {
-                    // This flag, together with stackstart, is passed to StackWorkerData so the
-                    // worker knows it must wait for the subsystem before touching the stack.
-                    stackstartingflagnotset = true;
-                    _startingFromStack = true;
-                    // Ask to start subsystem first
-                    StartSubsystemCmd.Execute("", sender as UIElement);
+                    // Throwing sends control to the catch block, which brings the running instance
+                    // forward and ends this process.
+                    throw new Exception("Failed get mutex");
+                }
 
-                    // See if Stack will start with subsystem; if not then stack will be started immediately
-                    if (ConfigRtxNetwork.AutoStart)
+                MonitorRestartStatus();
+                RoutedCommands.RegisterForUsbEvents();
+                RoutedCommands.RegisterForServiceEvents();
+                RoutedCommands.RegisterForNetworkConnectivity();
+                RoutedCommands.RegisterForRegistryChanges();
+                // The watcher stays disabled until its path, filter and handlers are all set
+                // below.
+                var fileSystemWatcher = new FileSystemWatcher { EnableRaisingEvents = false };
+                string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "IntervalZero");
+                DirectoryInfo directoryInfo = null;
+                if (!Directory.Exists(path))
+                {
+                    var failure = false;
+                    try
                     {
-                        // With AutoStart on, the subsystem brings the stack up by itself. The
-                        // worker should then only watch for the new state rather than call
-                        // StartTcpipStack a second time.
-                        stackstart = true;
+                        directoryInfo = Directory.CreateDirectory(path);
+                    }
+                    catch
+                    {
+                        failure = true;
+                    }
+                    // directoryInfo is non-null only when CreateDirectory succeeded. The failure
+                    // test short-circuits before it is read.
+                    if (!failure && directoryInfo.Exists)
+                    {
+                        fileSystemWatcher.Path = path;
                     }
                 }
-            }
+                else
+                {
+                    fileSystemWatcher.Path = path;
+                }
 
-            // Reading Started can throw while the stack is changing state. That is treated as
-            // "not started", which counts as done for a stop request.
-            bool StackStarted()
+                // Only *.lic files directly in the folder are watched, not subfolders.
+                fileSystemWatcher.Filter = "*.lic";
+                // All four change kinds share one handler, because any of them can change the
+                // licences Home shows.
+                fileSystemWatcher.Changed += _licenseFileSystemWatcher_Changed;
+                fileSystemWatcher.Created += _licenseFileSystemWatcher_Changed;
+                fileSystemWatcher.Deleted += _licenseFileSystemWatcher_Changed;
+                fileSystemWatcher.Renamed += _licenseFileSystemWatcher_Changed;
+                fileSystemWatcher.EnableRaisingEvents = true;
+            }
+            catch (Exception)
             {
                 try
                 {
-                    return ConfigRtxNetwork.Started;
+                    // This window has no native handle yet, so FindWindow can only match the other
+                    // instance's window with the identical title.
+                    BringToFront(Title);
+                    // Kill ends the process at once. Close is reached only if Kill itself throws.
+                    System.Diagnostics.Process.GetCurrentProcess().Kill();
                 }
                 catch (Exception)
                 {
-                    return false;
                 }
+
+                Close();
             }
-
-            // The handlers are attached only once. Without this guard every click would add
-            // another set, and each progress report and completion would run once per earlier
-            // click.
-            if (_initialized == false)
-            {
-                Stackworker.ProgressChanged += (object o, ProgressChangedEventArgs args) =>
-                { 
-                    StackWorkerData progress_data = args.UserState as StackWorkerData;
-                    // Progress 0 is the "waiting" report sent before the helper thread runs, so it
-                    // does not move the bar. Reports that arrive after a cancellation request are
-                    // ignored as well.
-                    if (o is BackgroundWorker worker &&
-                        worker.CancellationPending == false &&
-                        args.ProgressPercentage != 0)
-                    {
-                        if (CurrentPage is Home homegui)
-                        {
-                            if (homegui.StartStackProgressBar.Visibility != Visibility.Visible)
-                            {
-                                homegui.StartStackProgressBar.Visibility = Visibility.Visible;
-                            }
-                            homegui.StartStackProgressBar.PercentDone = args.ProgressPercentage;
-                            // When no StackWorkerData comes with the report, the label falls back
-                            // to "starting.".
-                            if (progress_data == null)
-                            {
-                                homegui.StackState = "starting.";
-                            }
-                            else
-                            {
-                                homegui.StackState = progress_data.Starting ? "starting." : "stopping.";
-                            }
-                        }
-                    }
-                };
-                Stackworker.DoWork += (object o, DoWorkEventArgs args) =>
-                { 
-                    StackWorkerData workerData = args.Argument as StackWorkerData;
-
-                    if (workerData == null)
-                    {
-                        // Without worker data the direction of the request is unknown. The
-                        // exception ends DoWork, and BackgroundWorker hands it to
-                        // RunWorkerCompleted in args.Error.
-                        throw new Exception("Internal error");
-                    }
-
-                    // Notify we are waiting for C-GUI
-                    Stackworker.ReportProgress(0, workerData);
-
-                    // Now perform update in seperate thread to wait for 
-                    // starting subsystem if needed and show busy indicator
-                    // "thread" finish with AutoResetEvent wait
-                    AutoResetEvent wait = new AutoResetEvent(false);
-                    // The start or stop call blocks. Running it on its own thread keeps the
-                    // sequence of progress reports apart from that blocking call, and DoWork
-                    // resumes only after the AutoResetEvent is set.
-                    Thread start_mb = new Thread(() =>
-                    {
-                        Stackworker.ReportProgress(1, workerData);
-                        try
-                        {
-                            // Wait until subsystem started
-                            if (workerData.Waitforsubsystem == true)
-                            {
-                                // This polls every 200 ms until the subsystem reports Running or
-                                // the subsystem start reports an error. The loop has no timeout of
-                                // its own.
-                                while (ERRORStartingSubSystem == false)
-                                {
-                                    Thread.Sleep(200);
-                                    if (ControlSubsystem.StateEx == SubsystemState.Started)
-                                    {
-                                        break;
-                                    }
-                                }
-                                // If thread had error or GUI did error
-                                if (error == true || ERRORStartingSubSystem == true)
-                                {
-                                    // Returning here still runs the finally block, so the waiting
-                                    // DoWork is always released.
-                                    return;
-                                }
-                            }
-
-                            // Start or stop stack if needed - block until finished
-                            if (workerData.Starting == true)
-                            {
-                                if (workerData.StartingFromSubsystem == false)
-                                {
-                                    // When the start comes with the subsystem
-                                    // (StartingFromSubsystem), the stack is not started here. Only
-                                    // its arrival is awaited below.
-                                    ControlSubsystem.StartTcpipStack();
-                                }
-                            }
-                            else
-                            {
-                                // Processes attached to the stack get up to 5000 to exit before
-                                // the stop is requested.
-                                WaitforRTTCP_IPAttachedProcessToExit(5000);
-
-                                if (ControlSubsystem.StopTcpipStack() == false)
-                                {
-                                    // A false result from StopTcpipStack is turned into an
-                                    // exception, so the catch below reports it the same way as a
-                                    // thrown error.
-                                    throw new Exception("The real-time TCP/IP stack is not running or has not completed initializing!");
-                                }
-                            }
-                        }
-                        catch (Exception exception)
-                        {
-                            // Setting the shared error flag makes the polling loop below exit at
-                            // once and suppresses the second "Failed to" message.
-                            error = true;
-                            Error.DisplayException($"Error {(workerData.Starting ? "starting" : "stopping")} the real-time TCP/IP stack!", exception);
-                            Thread.Sleep(0);
-                        }
-                        finally
-                        {
-                            // Set in finally so that WaitAny returns on every path, including
-                            // early return and exceptions. Otherwise DoWork would block for good.
-                            wait.Set();
-                        }
-                    });
-                    start_mb.Start();
-
-                    // Wait on thread - Note: WaitAny() will Wait for thread creation to finish first
-                    WaitHandle.WaitAny(new WaitHandle[] { wait });  // blocks until thread set
-
-                    // Wait up to StackTimeout seconds to start or stop stack
-                    TimeSpan thestacktimeout = new TimeSpan(0, 0, 0, StackTimeout);
-                    DateTime start = DateTime.Now;
-                    try
-                    {
-                        // Progress 50 marks that the blocking call has returned and the state is
-                        // now being polled.
-                        Stackworker.ReportProgress(50, workerData);
-
-                        bool ready;
-                        do
-                        {
-                            Thread.Sleep(100);
-                            // The elapsed time is measured from after the helper thread finished,
-                            // so the total wait can be longer than StackTimeout.
-                            bool TimeOut = (DateTime.Now - start > thestacktimeout);
-                            bool stackstarted = StackStarted();
-                            // True when the observed state equals the requested one, meaning the
-                            // stack has reached the new state.
-                            bool stacknotready = (stackstarted == workerData.Starting);
-                            // The loop ends on timeout, on reaching the requested state, or on any
-                            // error already reported.
-                            ready = TimeOut || stacknotready || error || ERRORStartingSubSystem;
-                            if (ready == true)
-                            {
-                                Thread.Sleep(0);                            // New state is here and additional time for done
-                            }
-                        } while (ready == false);
-
-                        // Check if stack is in new state
-                        if (ConfigRtxNetwork.Started != workerData.Starting && error == false && ERRORStartingSubSystem == false)
-                        {
-                            Error.DisplayError($"Failed to {(workerData.Starting ? "start" : "stop")} the real-time TCP/IP stack!");
-                        }
-                    }
-                    catch (Exception exception)
-                    {
-                        Error.DisplayException($"Error {(workerData.Starting ? "starting" : "stoping")}", exception);
-                    }
-                };
-                // BackgroundWorker raises this on the thread that called RunWorkerAsync, so UI
-                // elements can be touched here directly.
-                Stackworker.RunWorkerCompleted += (object o, RunWorkerCompletedEventArgs args) =>
-                {
-                    if (CurrentPage is Home homegui)
-                    {
-                        homegui.StartStackProgressBar.Visibility = Visibility.Hidden;
-                        // The label shows the real stack state, not the requested one, so a
-                        // timeout or failure ends with the actual state.
-                        homegui.StackState = StackStarted() ? "started." : "stopped.";
-                    }
-                    CurrentPage?.InvalidateVisual();
-                    win?.PageFrame.Refresh();
-                    // Clearing the running flag re-enables the command through its CanExecute
-                    // handlers.
-                    e.Command.SetIsRunning(false, e.Parameter);     // Let CGUI know this command has finished
-                };
-                _initialized = true;
-            }
-
-            // Start a busy progress bar and state label
-            if (CurrentPage is Home homegui2)
-            {
-                if (homegui2.StartStackProgressBar.Visibility != Visibility.Visible)
-                {
-                    homegui2.StartStackProgressBar.Visibility = Visibility.Visible;
-                    // The bar is switched to a determinate display only when it was hidden. A bar
-                    // that is already visible keeps its mode.
-                    homegui2.StartStackProgressBar.IsIndeterminent = false;
-                }
-                homegui2.StartStackProgressBar.PercentDone = 0.0;
-                homegui2.StackState = startsubsystem ? "starting." : "stopping.";
-            }
-
-            // The CanExecute handlers refuse while the command is running. That keeps a second
-            // RunWorkerAsync from reaching a busy worker, which would throw
-            // InvalidOperationException.
-            Stackworker.RunWorkerAsync(new StackWorkerData(startsubsystem, stackstart, stackstartingflagnotset));
         }
+
         /// <summary>
-        /// This is: Execution validation handler for StackCmd
-        ///          Return true if can use call Start or Stop stack
-        ///          This is Context Menu version - Context Menu while in see in MainWindow AND NETWORK TCP/IP pages!
-        ///                                          
+        /// Handles the <see cref="E:Changed" /> event of the _licenseFileSystemWatcher control.
         /// </summary>
-        private static void __CanStartStopStackMenuExecute__(object sender, CanExecuteRoutedEventArgs e)
-        { 
-            // Only Can Execute if Rtx installed and configured
-            if (!(sender is MainWindow) ||
-                !Security.IsSubSystemConfigured ||
-                !Security.IsRttcpIpInstalled ||
-                !Security.InRtxBootConfig)  
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="FileSystemEventArgs" /> instance containing the event data.</param>
+        private void _licenseFileSystemWatcher_Changed(object sender, FileSystemEventArgs e)
+        {
+            if (RoutedCommands.CurrentPage is Home)
             {
-                // The start/stop menu is offered only from the main window, and only when the
-                // subsystem is configured, the stack is installed, and the boot configuration
-                // contains RTX.
-                e.CanExecute = false;
-                return;
+                // FileSystemWatcher raises events on a worker thread, so the page is touched
+                // through the dispatcher. Only the Home page reacts to licence changes.
+                PageFrame.Dispatcher.Invoke(() =>
+                                            {
+                                                Home.RtLics = null;
+                                                PageFrame.Refresh();
+                                            });
             }
-
-            // Make sure command isn't running and we can run some command for stack
-            if (e.Command.IsRunning() || Security.CanStackCommandExecute == false || Security.IsUserRtx64Administrator == false)
-            {
-                // Stack start/stop also requires RTX64 administrator rights, unlike the other
-                // stack commands.
-                e.CanExecute = false;
-                return;
-            }
-
-            bool startsubsystem = string.IsNullOrEmpty(e.Parameter?.ToString());
-            bool subsysisrunning = (ControlSubsystem.StateEx == SubsystemState.Started);
-
-            // Can execute on Start if subsystem is not running
-            // Can execute on Stop if subsystem is running
-            e.CanExecute = IsStackInstalledAndConfigured  && (IsStackRunning != startsubsystem) && (startsubsystem ? true : subsysisrunning);
         }
+
         /// <summary>
-        /// This is: Execution validation handler for StackCmd
-        ///          Return true if CGUI can use some command with stack
+        ///     Advances the focus.
         /// </summary>
-        private static void __CanStackCmdExecute__(object sender, CanExecuteRoutedEventArgs e)
-        {
-            // Make sure command isn't running and we can run some command for stack
-            if (e.Command.IsRunning() || Security.CanStackCommandExecute == false)
-            {
-                e.CanExecute = false;
-                return;
-            }
-            // For any other sender CanExecute is not set here and keeps its default, false.
-            if (sender is MainWindow)
-            {
-                e.CanExecute = true;                
-            }
-        }
         /// <summary>
-        /// This is: Execution validation handler for the stack ideal processor commands
-        ///          Return true if the subsystem is configured and CGUI can use some command with stack
+        /// The main window that the commands are bound to.
         /// </summary>
-        private static void __CanStackProcessorCmdExecute__(object sender, CanExecuteRoutedEventArgs e)
+        public static MainWindow This => RoutedCommands.BoundWindow;
+
+        public static void AdvanceFocus()
         {
-            // Make sure subsystem is configured, command isn't running and we can run some command for stack
-            if (!Security.IsSubSystemConfigured || e.Command.IsRunning() || Security.CanStackCommandExecute == false)
-            {
-                e.CanExecute = false;
-                return;
-            }
-            if (sender is MainWindow)
-            {
-                e.CanExecute = true;
-            }
+            // Does nothing until BoundWindow has been set. Otherwise it moves focus to the first
+            // focusable element.
+            RoutedCommands.BoundWindow?.MoveFocus(new TraversalRequest(FocusNavigationDirection.First));
         }
-        #endregion
-        #region Stack Command Handling
-        internal static void SetStackAutoStart(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            // The page is null when another page is current. The refresh callbacks below check for
-            // that.
-            ConfigStackBehavior page = CurrentPage as ConfigStackBehavior;
 
-            // The parameter is the text "True" or "False", in any letter case.
-            if (bool.TryParse(e.Parameter.ToString(), out bool paramvalue) == false)
-            {
-                Error.DisplayParseError("start the RT-TCP/IP stack with the subsystem", e.Parameter);
-            }
-            else
-            {
-                try
-                {
-                    ConfigRtxNetwork.AutoStart = paramvalue;
-                }
-                catch (Exception exception)
-                {
-                    Error.DisplaySetException("start the RT-TCP/IP stack with the subsystem", exception);
-                }
-            }
-
-            InvalidatePage(page, null);
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-        }
-        internal static void SetStackMTU(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            ConfigStackBehavior page = CurrentPage as ConfigStackBehavior;
-
-            if (UInt32.TryParse(e.Parameter.ToString(), out uint paramvalue) == false)
-            {
-                // The parameter is not range-checked here. Any uint goes to StackMTU, and a
-                // rejection by the setter is reported through the catch. The 1500–9000 range
-                // appears only in the parse-error message.
-                Error.DisplayRangeError("maximum transmission unit (MTU)", 1500u, 9000u, "");
-            }
-            else
-            {
-                try
-                {
-                    ConfigRtxNetwork.StackMTU = paramvalue;
-                }
-                catch (Exception exception)
-                {
-                    Error.DisplaySetException("maximum transmission unit (MTU)", exception);
-                }
-            }
-
-            InvalidatePage(page, () =>
-            {
-                if (page != null)
-                {
-                    // The box is reloaded from the stored value, so rejected input is replaced by
-                    // what is actually configured.
-                    page.MaxMTUTextBox.Text = ConfigRtxNetwork.StackMTU.ToString();
-                }
-            });
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-        }
-        internal static void SetStackMemory(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            ConfigStackBehavior page = CurrentPage as ConfigStackBehavior;
-
-            if (UInt32.TryParse(e.Parameter.ToString(), out uint paramvalue) == false)
-            {
-                Error.DisplayRangeError($"stack allocation size", 1024u, 4194303u, " kilobytes");
-                // The flag is cleared before the early return, because the common exit at the end
-                // is skipped.
-                e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-                InvalidatePage(page, () =>
-                {
-                    if (page != null)
-                    {
-                        page.StackAllocationTextBox.Text = ConfigRtxNetwork.Memory.ToString();
-                    }
-                });
-                return;
-            }
-            try
-            {
-                ConfigRtxNetwork.Memory = paramvalue;
-            }
-            catch (Exception exception)
-            {
-                Error.DisplaySetException("stack allocation size", exception);
-            }
-
-            InvalidatePage(page, () =>
-            {
-                if (page != null)
-                {
-                    page.StackAllocationTextBox.Text = ConfigRtxNetwork.Memory.ToString();
-                }
-            });
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-        }
-        internal static void SetStackMaxSockets(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            ConfigStackBehavior page = CurrentPage as ConfigStackBehavior;
-
-            if (UInt32.TryParse(e.Parameter.ToString(), out uint paramvalue) == false)
-            {
-                Error.DisplayRangeError($"maximum number of sockets", 1u, 255u, "");
-                e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-                // This refreshes the box at once instead of through InvalidatePage. It runs only
-                // when the current page is a ConfigStackBehavior.
-                if (page != null)
-                {
-                    page.MaxNumberofSocketsTextBox.Text = ConfigRtxNetwork.MaxSockets.ToString();
-                };
-                return;
-            }
-            try
-            {
-                ConfigRtxNetwork.MaxSockets = paramvalue;
-            }
-            catch (Exception exception)
-            {
-                Error.DisplaySetException("maximum number of sockets", exception);
-            }
-
-            InvalidatePage(page, () =>
-            {
-                if (page != null)
-                {
-                    page.MaxNumberofSocketsTextBox.Text = ConfigRtxNetwork.MaxSockets.ToString();
-                }
-            });
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-        }
-        internal static void SetStackMaxArpEntries(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            ConfigStackBehavior page = CurrentPage as ConfigStackBehavior;
-
-            if (UInt32.TryParse(e.Parameter.ToString(), out uint paramvalue) == false)
-            {
-                Error.DisplayRangeError($"Max Arp Entries", 1u, uint.MaxValue, "");
-            }
-            else if (ConfigRtxNetwork.MaxArpEntries != paramvalue)
-            {
-                try
-                {
-                    ConfigRtxNetwork.MaxArpEntries = paramvalue;
-                }
-                catch (Exception exception)
-                {
-                    Error.DisplaySetException("Max Arp Entries", exception);
-                }
-            }
-
-            InvalidatePage(page, () =>
-            {
-                if (page != null)
-                {
-                    page.RefreshMaxArpGui();
-                }
-            });
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-        }
-        internal static void SetStackIpFragmentTimeout(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            ConfigStackBehavior page = CurrentPage as ConfigStackBehavior;
-
-            if (UInt32.TryParse(e.Parameter.ToString(), out uint paramvalue) == false)
-            {
-                Error.DisplayRangeError($"IP Fragment Timeout", 1u, uint.MaxValue, "");
-            }
-            else if (ConfigRtxNetwork.IpFragmentTimeout != paramvalue)
-            {
-                try
-                {
-                    ConfigRtxNetwork.IpFragmentTimeout = paramvalue;
-                }
-                catch (Exception exception)
-                {
-                    Error.DisplaySetException("IP Fragment Timeout", exception);
-                }
-            }
-
-            InvalidatePage(page, () =>
-            {
-                if (page != null)
-                {
-                    page.RefreshIpFragmentTimeoutGui();
-                }
-            });
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-        }
-        internal static void SetStackTickInterval(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            ConfigStackBehavior page = CurrentPage as ConfigStackBehavior;
-
-            if (UInt32.TryParse(e.Parameter.ToString(), out uint paramvalue) == false)
-            {
-                Error.DisplayRangeError($"stack interval time", 1u, 1000u, " milliseconds");
-            }
-            else
-            {
-                try
-                {
-                    ConfigRtxNetwork.TickInterval = paramvalue;
-                }
-                catch (Exception e2)
-                {
-                    Error.DisplaySetException("stack interval time", e2);
-                    if (page != null)
-                    { 
-                        // The box is restored right after a failed set. InvalidatePage below loads
-                        // the same value again.
-                        page.StackTimerTextBox.Text = ConfigRtxNetwork.TickInterval.ToString();
-                    }
-                }
-            }
-
-            InvalidatePage(page, () =>
-            {
-                if (page != null)
-                {
-                    page.StackTimerTextBox.Text = ConfigRtxNetwork.TickInterval.ToString();
-                }
-            });
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-        }
-        internal static void SetStackIdealProcessor(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            ConfigStackPerformance page = CurrentPage as ConfigStackPerformance;
-
-            if (UInt32.TryParse(e.Parameter.ToString(), out uint paramvalue) == false)
-            { 
-                // The flag is cleared before the error dialog, so the command is available again
-                // while the message is shown.
-                e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-                Error.DisplayParseError("stack ideal processor", e.Parameter);
-                // No refresh callback is given, so the page redraws from its own bindings.
-                InvalidatePage(page, null);
-                return;
-            }
-
-            try
-            {
-                ConfigRtxNetwork.IdealProcessor = paramvalue;
-            }
-            catch (Exception exception)
-            {
-                Error.DisplaySetException("stack ideal processor", exception);
-            }
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-            InvalidatePage(page, null);
-        }
-        internal static void SetStackTimerPriority(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            ConfigStackPerformance page = CurrentPage as ConfigStackPerformance;
-
-            if (UInt32.TryParse(e.Parameter.ToString(), out uint paramvalue) == false)
-            {
-                // The priority range given in the message is 1–127. The value itself is checked
-                // only by the TimerPriority setter.
-                Error.DisplayRangeError($"stack priority", 1u, 127u, "");
-            }
-            else
-            {
-                try
-                {
-                    ConfigRtxNetwork.TimerPriority = paramvalue;
-                }
-                catch (Exception exception)
-                {
-                    Error.DisplaySetException("stack priority", exception);
-                }
-            }
-            InvalidatePage(page, () =>
-            {
-                if (page != null)
-                {
-                    page.TimerPriorityTextBox.Text = ConfigRtxNetwork.TimerPriority.ToString();
-                }
-            });
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-        }
-        internal static void SetStackTimerIdealProcessor(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            ConfigStackPerformance page = CurrentPage as ConfigStackPerformance;
-            if (UInt32.TryParse(e.Parameter.ToString(), out uint paramvalue) == false)
-            {
-                Error.DisplayParseError("stack timer ideal processor", e.Parameter);
-            }
-            else
-            {
-                try
-                {
-                    ConfigRtxNetwork.TimerIdealProcessor = paramvalue;
-                }
-                catch (Exception exception)
-                {
-                    Error.DisplaySetException("stack timer ideal processor", exception);
-                }
-            }
-            InvalidatePage(page, null);
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-        }
-        internal static void SetStackVerbosemode(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            ConfigStackPerformance page = CurrentPage as ConfigStackPerformance;
-
-            if (bool.TryParse(e.Parameter.ToString(), out bool paramvalue) == false)
-            {
-                Error.DisplayParseError("stack verbose mode", e.Parameter);
-            }
-            else
-            {
-                try
-                {
-                    ConfigRtxNetwork.Verbose = paramvalue;
-                }
-                catch (Exception exception)
-                {
-                    Error.DisplaySetException("stack verbose mode", exception);
-                }
-            }
-            InvalidatePage(page, null);
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-        }
-        #endregion
-        #region Network Interface Section
         /// <summary>
-        /// This has the same rules as the other stack commands: not while running, not when stack
-        /// commands are blocked, and only from the main window.
+        /// Brings to front.
         /// </summary>
-        internal static void CanSetNetworkInterfaceDriverExecute(object sender, CanExecuteRoutedEventArgs e)
+        /// <param name="title">The title.</param>
+        private static void BringToFront(string title)
         {
-            // Make sure command isn't running and we can run some command for stack
-            if (e.Command.IsRunning() || Security.CanStackCommandExecute == false)
+            IntPtr handle = NativeMethods.FindWindow(null, title);
+
+            if (handle == IntPtr.Zero)
             {
-                e.CanExecute = false;
                 return;
             }
-            if (sender is MainWindow)
+
+            NativeMethods.SetForegroundWindow(handle);
+            // Restore un-minimizes the window if it was minimized.
+            NativeMethods.ShowWindow(handle, NativeMethods.ShowWindowCommands.Restore);
+        }
+
+        /// <summary>
+        ///     Handles the Loaded event of the Window control.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="System.Windows.RoutedEventArgs" /> instance containing the event data.</param>
+        private void WindowLoaded(object sender, RoutedEventArgs e)
+        {
+            Glass.ExtendGlassFrame(this);
+            RoutedCommands.BindCommandsToWindow(this);
+            RoutedCommands.AttachUnhandledExceptions();
+            Home.StartMessageBusEvents();
+            // The start page, then the page that the command line names, as the monitor asks
+            // with "NavigateToPageCmd MonitorSettings.xaml".
+            PageFrame.Navigate(new Uri("/Rtx64ControlPanel;component/Home.xaml", UriKind.Relative));
+            string[] args = Environment.GetCommandLineArgs();
+            if (args.Length > 2)
             {
-                e.CanExecute = true;
+                ProcessMessages.ProcessCommand(IntervalZero.RTX64.Utility.Utility.FormatCplCommand(args[1], args[2], true));
+            }
+            // Shrinks and moves the 1000 x 700 window only when it exceeds the work area. For
+            // example, on a 1280 x 680 work area it becomes 1000 x 680, placed at the work area's
+            // top-left corner.
+            if (this.Height > SystemParameters.WorkArea.Height || this.Width > SystemParameters.WorkArea.Width)
+            {
+                this.Left = SystemParameters.WorkArea.Left;
+                this.Top = SystemParameters.WorkArea.Top;
+                this.Height = Math.Min(this.Height, SystemParameters.WorkArea.Height);
+                this.Width = Math.Min(this.Width, SystemParameters.WorkArea.Width);
             }
         }
-        internal static void SetNetworkInterfaceDriver(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            ManageInterfacesandFilters page = CurrentPage as ManageInterfacesandFilters;
 
-            // The parameter is "interface,driver". It is split on commas only, so a driver name
-            // may contain spaces. Exactly two non-empty parts are required, so "a,b,c" is
-            // rejected.
-            string[] splitstring = e.Parameter.ToString().Split(new string[] { "," },StringSplitOptions.RemoveEmptyEntries);
-            if (splitstring.Length != 2)
+        /// <summary>
+        ///     Handles the KeyDown event of the MainWindow1 control.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="System.Windows.Input.KeyEventArgs" /> instance containing the event data.</param>
+        private void MainWindow1KeyDown(object sender, KeyEventArgs e)
+        {
+            e.Handled = false;
+            switch (e.Key)
             {
-                Error.DisplayError("Invalid parameter passed to SetNetworkInterfaceDriverCmd.");
+                case Key.Escape:
+                    {
+                        ClearSearch();
+                        e.Handled = true;
+                        break;
+                    }
+                case Key.F1:
+                    {
+                        Cursor = Cursors.Wait;
+                        RoutedCommands.OpenHelpCmd.Execute("", RoutedCommands.BoundWindow);
+                        Cursor = Cursors.Arrow;
+                        e.Handled = true;
+                        break;
+                    }
+                case Key.F5:
+                    {
+                        Cursor = Cursors.Wait;
+                        // Clears the cached network configuration and licences before refreshing,
+                        // then re-evaluates the banner and every command's CanExecute.
+                        RoutedCommands.ConfigRtxNetwork = null;
+                        Home.RtLics = null;
+                        PageFrame.Refresh();
+                        Cursor = Cursors.Arrow;
+                        e.Handled = true;
+                        UpdateRestartStatus();
+                        CommandManager.InvalidateRequerySuggested();
+                        break;
+                    }
+                case Key.F:
+                    {
+                        // Either Ctrl key with F focuses the search box.
+                        if (Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl))
+                        {
+                            SearchTextBox.Focus();
+                            e.Handled = true;
+                        }
+                        break;
+                    }
+            }
+        }
+
+        /// <summary>
+        ///     Handles the TextChanged event of the SearchTextBox control.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="System.Windows.Controls.TextChangedEventArgs" /> instance containing the event data.</param>
+        private void SearchTextBoxTextChanged(object sender, TextChangedEventArgs e)
+        {
+            BuildMenu();
+        }
+
+        /// <summary>
+        ///     Gets or sets the search count.
+        /// </summary>
+        /// <value>The search count.</value>
+        private int SearchCount { get; set; }
+
+        /// <summary>
+        ///     Builds the menu.
+        /// </summary>
+        private void BuildMenu()
+        {
+            // Items are cleared before any early return, so stale results never stay visible.
+            SearchMenu.Items.Clear();
+
+            if (SearchTextBox == null)
+            {
+                return;
+            }
+
+            string searchText = SearchTextBox.Text;
+            if (string.IsNullOrEmpty(searchText))
+            {
+                SearchMenu.Visibility = System.Windows.Visibility.Hidden;
+                return;
+            }
+
+            SearchMenu.Visibility = System.Windows.Visibility.Visible;
+            List<SearchResult> child = SearchEngine.Search(searchText);
+            // Each result adds one page row plus one row per task. For example, two results with
+            // three tasks each give SearchCount 2 but eight rows.
+            SearchCount = child.Count;
+            if (child.Count == 0)
+            {
+                var childText = new StackPanel();
+                childText.Children.Add(new TextBlock { Text = "No items match your search", Style = RoutedCommands.ControlPanelResourceDict["SearchListPageText"] as Style });
+                SearchMenu.Items.Add(childText);
             }
             else
             {
-                string nicname = splitstring[0];
-                try
+                foreach (SearchResult searchresult in child)
                 {
-                    IConfigNetworkInterface theNIC = ConfigRtxNetwork.GetNetworkInterfaceByName(nicname);
-                    if (theNIC == null)
+                    // Pages that cannot be navigated to stay listed but are disabled, and their
+                    // icons are drawn at half opacity.
+                    bool navigationIsEnabled = RoutedCommands.NavigateToPageCmd.CanExecute(searchresult.PageLocation, this);
+                    var smenuItemPages = new StackPanel { Orientation = Orientation.Horizontal };
+                    if (!string.IsNullOrEmpty(searchresult.Icon))
                     {
-                        // A missing interface is thrown, so it is reported through the same
-                        // set-failure message as setter errors.
-                        throw new Exception($"Can not find interface {nicname}");
+                        // Uri(string) requires an absolute URI, so Icon must hold one.
+                        var image = new Image
+                                                {
+                                                    Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(searchresult.Icon)),
+                                                    Opacity = navigationIsEnabled ? 1.0 : 0.5
+                                                };
+                        smenuItemPages.Children.Add(image);
                     }
-                    string fname = splitstring[1];
-                    if (string.IsNullOrEmpty(fname))
+                    smenuItemPages.Children.Add(new TextBlock { Text = searchresult.PageName, ToolTip = searchresult.ToolTip, Tag = searchresult.PageLocation, IsEnabled = navigationIsEnabled, Style = RoutedCommands.ControlPanelResourceDict["SearchListPageText"] as Style });
+                    // Tag carries the page location, which the key and mouse handlers pass to
+                    // NavigateToPageCmd.
+                    var menuItem = new ListBoxItem { Content = smenuItemPages, IsEnabled = navigationIsEnabled, Tag = searchresult.PageLocation, Style = RoutedCommands.ControlPanelResourceDict["SearchListPageItem"] as Style };
+                    SearchMenu.Items.Add(menuItem);
+                    foreach (string task in searchresult.Tasks)
                     {
-                        Error.DisplayError("Invalid driver name for interface.");
+                        var smenuItem = new StackPanel();
+                        smenuItem.Children.Add(new TextBlock { Text = task, ToolTip = searchresult.ToolTip, IsEnabled = navigationIsEnabled, Style = RoutedCommands.ControlPanelResourceDict["SearchListText"] as Style });
+                        var menuItem2 = new ListBoxItem { Content = smenuItem, Tag = searchresult.PageLocation, IsEnabled = navigationIsEnabled, Style = RoutedCommands.ControlPanelResourceDict["SearchListItem"] as Style };
+                        SearchMenu.Items.Add(menuItem2);
                     }
-                    else if (string.Compare(theNIC.Driver, fname, StringComparison.CurrentCultureIgnoreCase) != 0)
-                    {
-                        theNIC.Driver = fname;
-                    }
-                }
-                catch (Exception exception)
-                {
-                    Error.DisplaySetException("NetworkInterface driver", exception);
                 }
             }
-            InvalidatePage(page, () =>
-            {
-                if (page != null)
-                { 
-                    // The driver name is reloaded from configuration, so rejected input is not
-                    // left on screen.
-                    page.UpDateDriverName(); 
-                }
-            });
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
         }
-        internal static void CanSetNetworkInterfaceNumReceiveBufferExecute(object sender, CanExecuteRoutedEventArgs e)
+
+        /// <summary>
+        ///     Handles the GotFocus event of the SearchTextBox control.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="System.Windows.RoutedEventArgs" /> instance containing the event data.</param>
+        private void SearchTextBoxGotFocus(object sender, RoutedEventArgs e)
         {
-            // Make sure command isn't running and we can run some command for stack
-            if (e.Command.IsRunning() || Security.CanStackCommandExecute == false)
+            BuildMenu();
+        }
+
+        /// <summary>
+        ///     Handles the MouseDown event of the Image control.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="System.Windows.Input.MouseButtonEventArgs" /> instance containing the event data.</param>
+        private void ImageMouseDown(object sender, MouseButtonEventArgs e)
+        {
+            BuildMenu();
+        }
+
+        /// <summary>
+        ///     Handles the KeyDown event of the SearchMenu control.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="System.Windows.Input.KeyEventArgs" /> instance containing the event data.</param>
+        private void SearchMenuKeyDown(object sender, KeyEventArgs e)
+        {
+            switch (e.Key)
             {
-                e.CanExecute = false;
+                case Key.Escape:
+                    {
+                        ClearSearch();
+                        RoutedCommands.BoundWindow.Focus();
+                        e.Handled = true;
+                        break;
+                    }
+                case Key.Return:
+                    {
+                        // ClearSearch empties Items while this query is still enumerating them.
+                        // The return right after keeps the loop from advancing over the modified
+                        // collection.
+                        foreach (ListBoxItem item in SearchMenu.Items.Cast<object>().Select(t => t as ListBoxItem).Where(item => item != null).Where(item => item.IsFocused).Where(item => item.Tag != null))
+                        {
+                            ClearSearch();
+                            RoutedCommands.NavigateToPageCmd.Execute(item.Tag, RoutedCommands.BoundWindow);
+                            return;
+                        }
+
+                        break;
+                    }
+                default:
+                    {
+                        e.Handled = false;
+                        break;
+                    }
+            }
+        }
+
+        /// <summary>
+        ///     Handles the KeyDown event of the SearchTextBox control.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="System.Windows.Input.KeyEventArgs" /> instance containing the event data.</param>
+        private void SearchTextBoxKeyDown(object sender, KeyEventArgs e)
+        {
+            switch (e.Key)
+            {
+                case Key.Escape:
+                    {
+                        ClearSearch();
+                        e.Handled = true;
+                        break;
+                    }
+                case Key.Return:
+                    {
+                        // SearchCount counts results, not list rows. With zero results the "no
+                        // items" row is not navigable, so Return does nothing.
+                        if (SearchCount < 1)
+                        {
+                            return;
+                        }
+
+                        // With several results, focus moves into the menu with the first item
+                        // selected, so the user picks one with the arrows and Return.
+                        if (SearchCount != 1)
+                        {
+                            SearchMenu.SelectedIndex = 0;
+                            FocusManager.SetFocusedElement(this, SearchMenu);
+                            e.Handled = true;
+                            break;
+                        }
+                        // Only reached when exactly one result exists. Its first ListBoxItem is
+                        // the page entry, which carries a Tag, so Return goes straight to that
+                        // page.
+                        foreach (ListBoxItem item in SearchMenu.Items.Cast<object>().Select(t => t as ListBoxItem))
+                        {
+                            // Stops at the first entry that is not a ListBoxItem, such as the "no
+                            // items" panel.
+                            if (item == null)
+                            {
+                                return;
+                            }
+
+                            if (item.Tag == null)
+                            {
+                                continue;
+                            }
+
+                            ClearSearch();
+                            RoutedCommands.NavigateToPageCmd.Execute(item.Tag, RoutedCommands.BoundWindow);
+                            return;
+                        }
+                        break;
+                    }
+                default:
+                    {
+                        e.Handled = false;
+                        break;
+                    }
+            }
+        }
+
+        /// <summary>
+        ///     Clears the search.
+        /// </summary>
+        private void ClearSearch()
+        {
+            SearchMenu.Items.Clear();
+            SearchMenu.Visibility = System.Windows.Visibility.Hidden;
+            // Walks up from the search box to the first focusable ancestor and gives it logical
+            // focus. Moving focus off the box lets a later GotFocus rebuild the menu. If no
+            // ancestor is focusable, null clears the scope's focused element.
+            FrameworkElement parent = (FrameworkElement)SearchTextBox.Parent;
+            while (parent != null && !parent.Focusable)
+            {
+                parent = (FrameworkElement)parent.Parent;
+            }
+            FocusManager.SetFocusedElement(FocusManager.GetFocusScope(SearchTextBox), parent);
+        }
+
+        /// <summary>
+        ///     Gets or sets the monitor.
+        /// </summary>
+        /// <value>The monitor.</value>
+        private RegistryMonitor.RegistryMonitor MonitorStack { get; set; }
+
+        /// <summary>
+        ///     Gets or sets the monitor.
+        /// </summary>
+        /// <value>The monitor.</value>
+        private RegistryMonitor.RegistryMonitor MonitorSubsystem { get; set; }
+
+        /// <summary>
+        ///     Monitors the restart status.
+        /// </summary>
+        private void MonitorRestartStatus()
+        {
+            // The stack key is watched only when RT-TCP/IP is installed. UpdateRestartStatus skips
+            // the stack check in the same case.
+            if (Security.IsRttcpIpInstalled)
+            {
+                MonitorStack =
+                    new RegistryMonitor.RegistryMonitor(@"HKEY_LOCAL_MACHINE\SOFTWARE\IntervalZero\RTX64\RTTCPIP\TCPIP00");
+                MonitorStack.RegChanged += MonitorRegChanged;
+                MonitorStack.Error += MonitorOnError;
+                MonitorStack.Start();
+            }
+            MonitorSubsystem = new RegistryMonitor.RegistryMonitor(@"HKEY_LOCAL_MACHINE\SOFTWARE\IntervalZero\RTX64");
+            MonitorSubsystem.RegChanged += MonitorRegChanged;
+            MonitorSubsystem.Error += MonitorOnError;
+            MonitorSubsystem.Start();
+            // Sets the initial banner from the constructor, before the window has loaded.
+            UpdateRestartStatus();
+        }
+
+        /// <summary>
+        /// Handles the OnError event of the Monitor control.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="errorEventArgs">The <see cref="ErrorEventArgs"/> instance containing the event data.</param>
+        private static void MonitorOnError(object sender, ErrorEventArgs errorEventArgs)
+        {
+            // No operation because there is no harm if the system reg keys are locked.
+        }
+
+        /// <summary>
+        ///     Handles the RegChanged event of the Monitor control.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="System.EventArgs" /> instance containing the event data.</param>
+        private void MonitorRegChanged(object sender, EventArgs e)
+        {
+            // The worker only posts UpdateRestartStatus to the UI dispatcher with BeginInvoke. The
+            // monitor's event returns without waiting for the update.
+            var bgw = new BackgroundWorker();
+            bgw.DoWork += delegate
+            {
+                ErrorText.Dispatcher.BeginInvoke(new Action(UpdateRestartStatus));
+            };
+            bgw.RunWorkerAsync(this);
+        }
+
+        /// <summary>
+        ///     Updates the restart status.
+        /// </summary>
+        public void UpdateRestartStatus()
+        {
+            // Precedence runs unconfigured, then subsystem restart, then computer restart, then
+            // stack restart. The first two return early, so the stack message and the Home refresh
+            // are reached only when neither is pending.
+            if (!Security.IsSubSystemConfigured)
+            {
+                ErrorText.Text = "Subsystem not yet configured. Some pages are disabled.";
+                WarningStackPanel.Visibility = System.Windows.Visibility.Visible;
                 return;
             }
-            if (sender is MainWindow)
-            {
-                e.CanExecute = true;
-            }
-        }
-        internal static void SetNetworkInterfaceNumReceiveBuffers(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            ManageInterfacesandFilters page = CurrentPage as ManageInterfacesandFilters;
 
-            // Commas, spaces and tabs all separate the fields, so both "eth0 64" and "eth0,64" are
-            // accepted. An interface name that contains a space splits into more than two parts
-            // and is rejected.
-            string[] splitstring = e.Parameter.ToString().Split(new string[] { ",", " ", "\t" }, StringSplitOptions.RemoveEmptyEntries);
-            if (splitstring.Length != 2)
+            switch (RoutedCommands.ConfigSubsystem.RestartNeeded)
             {
-                Error.DisplayError("Invalid parameter passed to SetNetworkInterfaceNumReceiveBuffersCmd.");
+                case IZ.RestartKind.RestartSubSystem:
+                    {
+                        ErrorText.Text = "You must restart the RTX64 Subsystem for any changes to take effect.";
+                        WarningStackPanel.Visibility = System.Windows.Visibility.Visible;
+                        return;
+                    }
+                case IZ.RestartKind.None:
+                    {
+                        WarningStackPanel.Visibility = System.Windows.Visibility.Hidden;
+                        ErrorText.Text = string.Empty;
+                        break;
+                    }
+                case IZ.RestartKind.RestartSystem:
+                    {
+                        ErrorText.Text = "You must restart your computer for changes to take effect.";
+                        WarningStackPanel.Visibility = System.Windows.Visibility.Visible;
+                        return;
+                    }
+                default:
+                    {
+                        WarningStackPanel.Visibility = System.Windows.Visibility.Hidden;
+                        ErrorText.Text = string.Empty;
+                        break;
+                    }
             }
-            else
+
+            if (RoutedCommands.CurrentPage is Home)
             {
-                string nicname = splitstring[0];
-                try
-                {
-                    IConfigNetworkInterface theNIC = ConfigRtxNetwork.GetNetworkInterfaceByName(nicname);
-                    if (theNIC == null)
-                    {
-                        throw new Exception($"Can not find interface {nicname}");
-                    }
-                    // A non-numeric count is reported as a parse error without throwing. Only
-                    // lookup and setter failures reach the catch.
-                    if (UInt32.TryParse(splitstring[1], out uint value) == false)
-                    {
-                        Error.DisplayParseError("NetworkInterface NumReceiveBuffers", splitstring[1]);
-                    }
-                    else if (theNIC.NumReceiveBuffers != value)
-                    {
-                        theNIC.NumReceiveBuffers = value;
-                    }
-                }
-                catch (Exception exception)
-                {
-                    Error.DisplaySetException("NetworkInterface NumReceiveBuffers", exception);
-                }
+                var ph = RoutedCommands.CurrentPage as Home;
+                // Passes null event data to the Home page's handler.
+                ph.RegValueChanged(this, null);
+                ph.InvalidateVisual();
             }
-            InvalidatePage(page, () =>
+
+            if (!Security.IsRttcpIpInstalled)
             {
-                page?.UpdateNumReceiveBuffers();
-            });
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-        }
-        internal static void CanSetNetworkInterfaceNumTransmitBuffersExecute(object sender, CanExecuteRoutedEventArgs e)
-        {
-            // Make sure command isn't running and we can run some command for stack
-            if (e.Command.IsRunning() || Security.CanStackCommandExecute == false)
-            {
-                e.CanExecute = false;
                 return;
             }
-            if (sender is MainWindow)
-            {
-                e.CanExecute = true;
-            }
-        }
-        internal static void SetNetworkInterfaceNumTransmitBuffers(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            ManageInterfacesandFilters page = CurrentPage as ManageInterfacesandFilters;
 
-            // This is split the same way as the receive-buffer command: comma, space or tab, with
-            // exactly two parts.
-            string[] splitstring = e.Parameter.ToString().Split(new string[] { ",", " ", "\t" }, StringSplitOptions.RemoveEmptyEntries);
-            if (splitstring.Length != 2)
+            if (RoutedCommands.ConfigRtxNetwork.RestartNeeded == false)
             {
-                Error.DisplayError("Invalid parameter passed to SetNetworkInterfaceNumTransmitBuffersCmd.");
-            }
-            else
-            {
-                string nicname = splitstring[0];
-                try
-                {
-                    IConfigNetworkInterface theNIC = ConfigRtxNetwork.GetNetworkInterfaceByName(nicname);
-                    if (theNIC == null)
-                    {
-                        throw new Exception($"Can not find interface {nicname}");
-                    }
-                    if (UInt32.TryParse(splitstring[1], out uint value) == false)
-                    {
-                        Error.DisplayParseError("NetworkInterface NumTransmitBuffers", splitstring[1]);
-                    }
-                    else if (theNIC.NumTransmitBuffers != value)
-                    {
-                        theNIC.NumTransmitBuffers = value;
-                    }
-                }
-                catch (Exception exception)
-                {
-                    Error.DisplaySetException("NetworkInterface NumTransmitBuffers", exception);
-                }
-            }
-            InvalidatePage(page, () =>
-            {
-                page?.UpdateNumTransmitBuffers();
-            });
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
-        }
-        internal static void CanSetNetworkInterfacePciBusLocationExecute(object sender, CanExecuteRoutedEventArgs e)
-        {
-            // Make sure command isn't running and we can run some command for stack
-            if (e.Command.IsRunning() || Security.CanStackCommandExecute == false)
-            {
-                e.CanExecute = false;
                 return;
             }
-            if (sender is MainWindow)
-            {
-                e.CanExecute = true;
-            }
-        }
-        internal static void SetNetworkInterfacePciBusLocation(object sender, ExecutedRoutedEventArgs e)
-        {
-            e.Command.SetIsRunning(true, e.Parameter);   // Lets CGUI know this command is running
-            e.Handled = true;
-            ManageInterfacesandFilters page = CurrentPage as ManageInterfacesandFilters;
 
-            // The fields are split on comma, space or tab, so the PCI location itself cannot
-            // contain any of these characters.
-            string[] splitstring = e.Parameter.ToString().Split(new string[] { ",", " ", "\t" }, StringSplitOptions.RemoveEmptyEntries);
-            if (splitstring.Length != 2)
-            {
-                Error.DisplayError("Invalid parameter passed to SetNetworkInterfacePciBusLocationCmd.");
-            }
-            else
-            {
-                string nicname = splitstring[0];
-                try
-                {
-                    IConfigNetworkInterface theNIC = ConfigRtxNetwork.GetNetworkInterfaceByName(nicname);
-                    if (theNIC == null)
-                    {
-                        throw new Exception($"Can not find interface {nicname}");
-                    }
-                    string pcilocation = splitstring[1];
-                    // The location is validated only when it differs from the stored one, ignoring
-                    // case. Re-entering the current value never fails validation.
-                    if (string.Compare(pcilocation, theNIC.PciBusLocation, StringComparison.CurrentCultureIgnoreCase) != 0)
-                    {
-                        // A location rejected by ValidatePciLocation throws before the assignment,
-                        // so the stored location stays as it was and the catch reports the error.
-                        Validate.ValidatePciLocation(pcilocation);
-                        theNIC.PciBusLocation = pcilocation;
-                    }
-                }
-                catch (Exception exception)
-                {
-                    Error.DisplaySetException("NetworkInterface PciBusLocation", exception);
-                }
-            }
-            InvalidatePage(page, () =>
-            {
-                page?.UpDatePCIBusLocation();
-            });
-            e.Command.SetIsRunning(false, e.Parameter);   // Lets CGUI know this command has finished
+            // Overwrites the text cleared above, so a stack restart still shows when the subsystem
+            // needs none.
+            ErrorText.Text = "You must restart the RT-TCP/IP Stack for any changes to take effect.";
+            WarningStackPanel.Visibility = System.Windows.Visibility.Visible;
+            Extensions.InvalidateRoutedCommands();
         }
-        #endregion
+
+        /// <summary>
+        /// Handles the LoadCompleted event of the PageFrame control.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="System.Windows.Navigation.NavigationEventArgs" /> instance containing the event data.</param>
+        private void PageFrameLoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
+        {
+            // A finished page load always hides the search menu.
+            ClearSearch();
+        }
+
+        /// <summary>
+        /// Handles the OnClosing event of the Window control.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="CancelEventArgs" /> instance containing the event data.</param>
+        private void MainWindow1Closing(object sender, CancelEventArgs e)
+        {
+           
+            //Stop listening for messages
+            Home.StopMessageBusEvents();
+            
+            // Make sure all the user settings are saved.
+            Settings.Default.Save();
+
+            Cursor = Cursors.Wait;
+            bool done;
+            bool dodelay = false;
+            DateTime startTime = DateTime.Now;
+            var timeOutFailure = new TimeSpan(0, 1, 0);
+            do
+            {
+                // Polls the close gate in 100 ms slices and gives up after one minute. The timeout
+                // throws before the mutex release, monitor disposal and event unregistration
+                // below, so none of those run in that case.
+                done = RoutedCommands.AllowClose.WaitOne(new TimeSpan(0, 0, 0, 0, 100));
+                dodelay |= !done;
+                System.Threading.Thread.Sleep(0);
+                if (DateTime.Now - startTime > timeOutFailure)
+                {
+                    Cursor = Cursors.Arrow;
+                    throw new Exception(string.Format("Timed out waiting to close the {0} Control Panel.", "RTX64 3.7"));
+                }
+            }
+            while (!done);
+
+            // Runs only if at least one poll timed out. For example, a gate signalled after 350 ms
+            // takes four polls and then waits a further 200 ms before teardown continues.
+            if (dodelay)
+            {
+                System.Threading.Thread.Sleep(200);
+            }
+
+            Cursor = Cursors.Arrow;
+
+            // We are unlocking here because no other instance of this mutex can be held by the current application
+            SingleInstanceMutex?.ReleaseMutex();
+
+            if (MonitorStack != null)
+            {
+                // need to stop monitoring the registry
+                MonitorStack.Stop();
+                // Each monitor is stopped before it is disposed.
+                MonitorStack.Dispose();
+            }
+            if (MonitorSubsystem != null)
+            {
+                // need to stop monitoring the registry
+                MonitorSubsystem.Stop();
+                MonitorSubsystem.Dispose();
+            }
+
+            RoutedCommands.UnRegisterForUsbEvents();
+            RoutedCommands.UnRegisterForServiceEvents();
+            RoutedCommands.UnRegisterForRegistryEvents();
+        }
+
+        private void SearchMenuGotKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
+        {
+
+        }
+
+        private void SearchMenuMouseUp(object sender, MouseButtonEventArgs e)
+        {
+            // A click on a row gives that ListBoxItem focus, so the focused row with a Tag is the
+            // one clicked. A click anywhere else only clears the search.
+            foreach (ListBoxItem item in SearchMenu.Items.Cast<object>().Select(t => t as ListBoxItem).Where(item => item != null).Where(item => item.IsFocused).Where(item => item.Tag != null))
+            {
+                ClearSearch();
+                RoutedCommands.NavigateToPageCmd.Execute(item.Tag, RoutedCommands.BoundWindow);
+                return;
+            }
+            ClearSearch();
+        }
+
+        /// <summary>
+        /// Occurs when a new navigation is requested.
+        /// </summary>
+        /// <param name="sender">The source of the event.</param>
+        /// <param name="e">The <see cref="System.Windows.Navigation.NavigatingCancelEventArgs" /> instance containing the event data.</param>
+        private void PageFrameNavigating(object sender, System.Windows.Navigation.NavigatingCancelEventArgs e)
+        {
+            Cursor = Cursors.Wait;
+            // ForceCursor keeps child elements from overriding the wait cursor until Navigated
+            // resets it.
+            ForceCursor = true;
+        }
+
+        private void PageFrameNavigated(object sender, System.Windows.Navigation.NavigationEventArgs e)
+        {
+            Cursor = Cursors.Arrow;
+            ForceCursor = false;
+            // Each navigation re-evaluates the restart banner for the new page.
+            UpdateRestartStatus();
+
+        }
     }
 }

@@ -823,7 +823,7 @@ namespace Rtx64ControlPanel
 
             private static bool InternetExplorerIsInstalled()
             {
-                  var programFilePath = string.Format("{0}", Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles));
+                  var programFilePath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
                   return File.Exists(string.Format("{0}\\Internet Explorer\\iexplore.exe", programFilePath));
             }
 

@@ -334,8 +334,7 @@ namespace Rtx64ControlPanel
         /// </summary>
         public void RefreshMaxArpGui()
         {
-            uint tmp = RoutedCommands.ConfigRtxNetwork.MaxArpEntries;
-            MaxArpTextBox.Text = tmp.ToString();
+            MaxArpTextBox.Text = RoutedCommands.ConfigRtxNetwork.MaxArpEntries.ToString();
         }
 
         /// <summary>
@@ -344,8 +343,7 @@ namespace Rtx64ControlPanel
         /// </summary>
         public void RefreshIpFragmentTimeoutGui()
         {
-            uint tmp = RoutedCommands.ConfigRtxNetwork.IpFragmentTimeout;
-            IpFragTimeoutTextBox.Text = tmp.ToString();
+            IpFragTimeoutTextBox.Text = RoutedCommands.ConfigRtxNetwork.IpFragmentTimeout.ToString();
         }
 
         #endregion // Config Rtx Network

@@ -897,7 +897,7 @@ namespace Rtx64ControlPanel
                 page.ContinueTracing.IsChecked = RoutedCommands.MonitorSubsystem.AutoRotateLogFiles;
                 // Stop is the exact opposite of Continue. A null (indeterminate) Continue state
                 // counts as unchecked, so Stop becomes checked.
-                page.StopTracing.IsChecked = page.ContinueTracing.IsChecked == true ? false : true;
+                page.StopTracing.IsChecked = page.ContinueTracing.IsChecked != true;
                 return;
             };
 
@@ -1222,7 +1222,7 @@ namespace Rtx64ControlPanel
             bool monitorAutoCheck = true;
             // Each later parse runs only if the previous one succeeded, so the first failure stops
             // the chain and the defaults are never used.
-            bool status = args.Length == 3 ? true : false;
+            bool status = args.Length == 3;
             if (status)
             {
                 // Enum.TryParse accepts a member name and also a numeric string, even one that

@@ -417,7 +417,7 @@ namespace Rtx64ControlPanel
 
                 RDTFeatureMode currentMode = ConfigSubsystem.CATMode;
                 // Grey out flat/CLOS when CAT disabled
-                page.RdtCatFlatPerformance.IsEnabled = (currentMode == RDTFeatureMode.Disabled) ? false : true;
+                page.RdtCatFlatPerformance.IsEnabled = currentMode != RDTFeatureMode.Disabled;
                 if (!page.RdtCatFlatPerformance.IsEnabled)
                 {
                     return;
@@ -515,7 +515,7 @@ namespace Rtx64ControlPanel
         }
 
         // Command to allow enable/disable of default Speed Step.
-        private static void SpeedTabaleSetCommand(object sender, ExecutedRoutedEventArgs e)
+        private static void SpeedStepSetCommand(object sender, ExecutedRoutedEventArgs e)
         {
             e.Command.SetIsRunning(true, e.Parameter);
             e.Handled = true;

@@ -29,7 +29,7 @@ namespace Rtx64ControlPanel
             DefaultTimeQuantumCmd = new RoutedUICommand("DefaultTimeQuantum", "DefaultTimeQuantumCmd", typeof(RoutedCommands));
             DefaultTimeQuantumCmdBinding = new CommandBinding(DefaultTimeQuantumCmd, DefaultTimeQuantumSetCommand, DefaultTimeQuantumCheckForCanExecute);
             EnableSpeedStepCmd = new RoutedUICommand("EnableSpeedStep", "EnableSpeedStepCmd", typeof(RoutedCommands));
-            EnableSpeedStepCmdBinding = new CommandBinding(EnableSpeedStepCmd, SpeedTabaleSetCommand, SpeedStepCheckForCanExecute);
+            EnableSpeedStepCmdBinding = new CommandBinding(EnableSpeedStepCmd, SpeedStepSetCommand, SpeedStepCheckForCanExecute);
             EnableWatchdogTimeOutCmd = new RoutedUICommand("EnableWatchdogTimeOut", "EnableWatchdogTimeOutCmd", typeof(RoutedCommands));
             // This binding field is named EnableWatchdogTimeOutBinding, without the "Cmd" suffix
             // used by most other binding fields. Search for it by the command it binds.
@@ -212,34 +212,34 @@ namespace Rtx64ControlPanel
 
 
             StackIdealProcessorCmd = new RoutedUICommand("StackIdealProcessor", "StackIdealProcessorCmd", typeof(RoutedCommands));
-            StackIdealProcessorCmdBinding = new CommandBinding(StackIdealProcessorCmd, SetStackIdealProcessor, __CanStackProcessorCmdExecute__);
+            StackIdealProcessorCmdBinding = new CommandBinding(StackIdealProcessorCmd, SetStackIdealProcessor, CanStackProcessorCmdExecute);
 
             StackIpFragmentTimeoutCmd = new RoutedUICommand("StackIpFragmentTimeout", "StackIpFragmentTimeoutCmd", typeof(RoutedCommands));
-            StackIpFragmentTimeoutCmdBinding = new CommandBinding(StackIpFragmentTimeoutCmd, SetStackIpFragmentTimeout, __CanStackCmdExecute__);
+            StackIpFragmentTimeoutCmdBinding = new CommandBinding(StackIpFragmentTimeoutCmd, SetStackIpFragmentTimeout, CanStackCmdExecute);
 
             StackMaxArpEntriesCmd = new RoutedUICommand("StackMaxArpEntries", "StackMaxArpEntriesCmd", typeof(RoutedCommands));
-            StackMaxArpEntriesCmdBinding = new CommandBinding(StackMaxArpEntriesCmd, SetStackMaxArpEntries, __CanStackCmdExecute__);
+            StackMaxArpEntriesCmdBinding = new CommandBinding(StackMaxArpEntriesCmd, SetStackMaxArpEntries, CanStackCmdExecute);
 
             StackMaxSocketsCmd = new RoutedUICommand("StackMaxSockets", "StackMaxSocketsCmd", typeof(RoutedCommands));
-            StackMaxSocketsCmdBinding = new CommandBinding(StackMaxSocketsCmd, SetStackMaxSockets, __CanStackCmdExecute__);
+            StackMaxSocketsCmdBinding = new CommandBinding(StackMaxSocketsCmd, SetStackMaxSockets, CanStackCmdExecute);
 
             StackMemoryAllocationCmd = new RoutedUICommand("StackMemoryAllocation", "StackMemoryAllocationCmd", typeof(RoutedCommands));
-            StackMemoryAllocationCmdBinding = new CommandBinding(StackMemoryAllocationCmd, SetStackMemory, __CanStackCmdExecute__);
+            StackMemoryAllocationCmdBinding = new CommandBinding(StackMemoryAllocationCmd, SetStackMemory, CanStackCmdExecute);
 
             StackMTUCmd = new RoutedUICommand("StackMTU", "StackMTUCmd", typeof(RoutedCommands));
-            StackMTUCmdBinding = new CommandBinding(StackMTUCmd, SetStackMTU, __CanStackCmdExecute__);
+            StackMTUCmdBinding = new CommandBinding(StackMTUCmd, SetStackMTU, CanStackCmdExecute);
 
             StackPriorityCmd = new RoutedUICommand("StackPriority", "StackPriorityCmd", typeof(RoutedCommands));
-            StackPriorityCmdBinding = new CommandBinding(StackPriorityCmd, SetStackTimerPriority, __CanStackCmdExecute__);
+            StackPriorityCmdBinding = new CommandBinding(StackPriorityCmd, SetStackTimerPriority, CanStackCmdExecute);
 
             StackTickIntervalCmd = new RoutedUICommand("StackTickInterval", "StackTickIntervalCmd", typeof(RoutedCommands));
-            StackTickIntervalCmdBinding = new CommandBinding(StackTickIntervalCmd, SetStackTickInterval, __CanStackCmdExecute__);
+            StackTickIntervalCmdBinding = new CommandBinding(StackTickIntervalCmd, SetStackTickInterval, CanStackCmdExecute);
 
             StackTimerIdealProcessorCmd = new RoutedUICommand("StackTimerIdealProcessor", "StackTimerIdealProcessorCmd", typeof(RoutedCommands));
-            StackTimerIdealProcessorCmdBinding = new CommandBinding(StackTimerIdealProcessorCmd, SetStackTimerIdealProcessor, __CanStackProcessorCmdExecute__);
+            StackTimerIdealProcessorCmdBinding = new CommandBinding(StackTimerIdealProcessorCmd, SetStackTimerIdealProcessor, CanStackProcessorCmdExecute);
 
             StackVerboseModeCmd = new RoutedUICommand("StackVerboseMode", "StackVerboseModeCmd", typeof(RoutedCommands));
-            StackVerboseModeCmdBinding = new CommandBinding(StackVerboseModeCmd, SetStackVerbosemode, __CanStackCmdExecute__);
+            StackVerboseModeCmdBinding = new CommandBinding(StackVerboseModeCmd, SetStackVerbosemode, CanStackCmdExecute);
 
             // Static bool fields already start as false. This line only restates that starting
             // value, so that it is visible next to the rest of the setup.
@@ -257,10 +257,10 @@ namespace Rtx64ControlPanel
 
             // The start stack binding is created after the worker is set up. By the time any
             // handler bound here can run, Stackworker is already non-null.
-            StartStackCmdBinding = new CommandBinding(StartStackCmd, __StartStopStackExecuted__, __CanStartStopStackMenuExecute__);
+            StartStackCmdBinding = new CommandBinding(StartStackCmd, StartStopStackExecuted, CanStartStopStackMenuExecute);
 
             StartStackWithSubSystemCmd = new RoutedUICommand("StartStackWithSubSystem", "StartStackWithSubSystemCmd", typeof(RoutedCommands));
-            StartStackWithSubSystemCmdBinding = new CommandBinding(StartStackWithSubSystemCmd, SetStackAutoStart, __CanStackCmdExecute__);
+            StartStackWithSubSystemCmdBinding = new CommandBinding(StartStackWithSubSystemCmd, SetStackAutoStart, CanStackCmdExecute);
 
             // The three process names include the ".rtss" extension and are all lower case.
             // Entries added later should follow the same form to stay consistent with the existing
@@ -286,7 +286,6 @@ namespace Rtx64ControlPanel
             TerminateFaultingProcessOnExceptionCmdBinding = new CommandBinding(TerminateFaultingProcessOnExceptionCmd, SetFreezeFaultingProcessCmdExecuted, SetFreezeFaultingProcessCmdCanExecute);
 
             ToggleMonitoringComponentCmd = new RoutedUICommand("ToggleMonitoringComponent", "ToggleMonitoringComponentCmd", typeof(RoutedCommands));
-            // The CanExecute handler's name ends in "CanExecut". Refer to it by that exact name.
             ToggleMonitoringComponentCmdBinding = new CommandBinding(ToggleMonitoringComponentCmd, MonitorComponentCmdExecuted, CanExecuteMonitorComponentCmd);
 
             UseStructuredExceptionHandlingCmd = new RoutedUICommand("UseStructuredExceptionHandling", "UseStructuredExceptionHandlingCmd", typeof(RoutedCommands));
