@@ -30,8 +30,8 @@ namespace Rtx64Monitor
 		/// Serializes status refreshes arriving from the UI thread and from registry monitor
 		/// events.
 		/// </summary>
-		private static object UpdateUserInterfaceLockObject = (object) new object();
-		private static object RegisteryMonitorCallBackLock = (object) new object();
+		private static object UpdateUserInterfaceLockObject = new object();
+		private static object RegisteryMonitorCallBackLock = new object();
 		private static string HelpTopicId = "1016";
 		/// <summary>
 		/// Matches the 195-pixel width of the navigation column in MainWindow.xaml.
@@ -57,22 +57,22 @@ namespace Rtx64Monitor
 			{
 				string environmentVariable = Environment.GetEnvironmentVariable("RTX64Common");
 				if (string.IsNullOrWhiteSpace(environmentVariable))
-					environmentVariable = MainWindow.GetRtx64CommonRegValue();
+					environmentVariable = GetRtx64CommonRegValue();
 				return environmentVariable;
 			}
 		}
 
 		private static string GetRtx64CommonRegValue()
 		{
-			string empty;
+			string rtx64Common;
 			// Opens the 64-bit registry view so the key is found even when this process runs as
 			// 32-bit.
 			using (RegistryKey baseKey = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64))
 			{
 				using (RegistryKey subKey = baseKey.OpenSubKey("SYSTEM\\CurrentControlSet\\Control\\Session Manager\\Environment"))
-					empty = subKey != null ? (string) subKey.GetValue("RTX64Common", (object) string.Empty) : string.Empty;
+					rtx64Common = subKey != null ? (string) subKey.GetValue("RTX64Common", string.Empty) : string.Empty;
 			}
-			return empty;
+			return rtx64Common;
 		}
 
 		public static MainWindow WindowInstance { get; private set; }
@@ -83,7 +83,7 @@ namespace Rtx64Monitor
 		{
 			get
 			{
-				return MainWindow._configSubsystem ?? (MainWindow._configSubsystem = new IntervalZero.RTX64.Config.Subsystem());
+				return _configSubsystem ?? (_configSubsystem = new IntervalZero.RTX64.Config.Subsystem());
 			}
 		}
 
@@ -91,7 +91,7 @@ namespace Rtx64Monitor
 		{
 			get
 			{
-				return MainWindow._product ?? (MainWindow._product = new IntervalZero.RTX64.Config.Product());
+				return _product ?? (_product = new IntervalZero.RTX64.Config.Product());
 			}
 		}
 
@@ -99,7 +99,7 @@ namespace Rtx64Monitor
 		{
 			get
 			{
-				return MainWindow._controlSubSystem ?? (MainWindow._controlSubSystem = new IntervalZero.RTX64.Control.Subsystem());
+				return _controlSubSystem ?? (_controlSubSystem = new IntervalZero.RTX64.Control.Subsystem());
 			}
 		}
 
@@ -113,11 +113,11 @@ namespace Rtx64Monitor
 		{
 			get
 			{
-				return MainWindow._configRtxNetwork ?? (MainWindow._configRtxNetwork = new IntervalZero.RTX64.Config.Network(MainWindow.StackID));
+				return _configRtxNetwork ?? (_configRtxNetwork = new IntervalZero.RTX64.Config.Network(StackID));
 			}
 			set
 			{
-				MainWindow._configRtxNetwork = value;
+				_configRtxNetwork = value;
 			}
 		}
 
@@ -125,7 +125,7 @@ namespace Rtx64Monitor
 		{
 			get
 			{
-				return MainWindow._configDevice ?? (MainWindow._configDevice = new IntervalZero.RTX64.Config.Device());
+				return _configDevice ?? (_configDevice = new IntervalZero.RTX64.Config.Device());
 			}
 		}
 
@@ -133,7 +133,7 @@ namespace Rtx64Monitor
 		{
 			get
 			{
-				return MainWindow._monitorSubsystem ?? (MainWindow._monitorSubsystem = new IntervalZero.RTX64.Monitor.Subsystem());
+				return _monitorSubsystem ?? (_monitorSubsystem = new IntervalZero.RTX64.Monitor.Subsystem());
 			}
 		}
 
@@ -151,15 +151,15 @@ namespace Rtx64Monitor
 			{
 				// WaitOne(0) does not block. If another instance owns the mutex, its window, found
 				// by the same title, is brought forward and this process ends.
-				MainWindow.SingleInstanceMutex = new Mutex(false, "RTX64CMonitorMutex");
-				if (!MainWindow.SingleInstanceMutex.WaitOne(0))
+				SingleInstanceMutex = new Mutex(false, MutextName);
+				if (!SingleInstanceMutex.WaitOne(0))
 					throw new Exception("Failed get mutex");
 			}
 			catch (Exception ex)
 			{
 				try
 				{
-					MainWindow.BringToFront(this.Title);
+					BringToFront(this.Title);
 					Process.GetCurrentProcess().Kill();
 				}
 				catch (Exception ex1)
@@ -167,7 +167,7 @@ namespace Rtx64Monitor
 				}
 				this.Close();
 			}
-			MainWindow.WindowInstance = this;
+			WindowInstance = this;
 		}
 
 		private void MonitorStatusLoaded(object sender, RoutedEventArgs e)
@@ -193,15 +193,15 @@ namespace Rtx64Monitor
 		/// </summary>
 		public void UpdateUserInterfaceStatus()
 		{
-			lock (MainWindow.UpdateUserInterfaceLockObject)
+			lock (UpdateUserInterfaceLockObject)
 			{
 				Thread.Sleep(100);
-				bool flag1 = MainWindow.MonitorSubsystem.State == IntervalZero.RTX64.Monitor.Subsystem.MonitorState.Running;
-				bool flag2 = MainWindow.MonitorSubsystem.State == IntervalZero.RTX64.Monitor.Subsystem.MonitorState.Running || MainWindow.MonitorSubsystem.State == IntervalZero.RTX64.Monitor.Subsystem.MonitorState.Waiting;
+				bool running = MonitorSubsystem.State == IntervalZero.RTX64.Monitor.Subsystem.MonitorState.Running;
+				bool enabled = MonitorSubsystem.State == IntervalZero.RTX64.Monitor.Subsystem.MonitorState.Running || MonitorSubsystem.State == IntervalZero.RTX64.Monitor.Subsystem.MonitorState.Waiting;
 				TextBlock text = new TextBlock();
-				if (flag1)
+				if (running)
 				{
-					DirectoryInfo directoryInfo = new DirectoryInfo(MainWindow.MonitorSubsystem.LogFolder);
+					DirectoryInfo directoryInfo = new DirectoryInfo(MonitorSubsystem.LogFolder);
 					DirectoryInfo[] directories;
 					try
 					{
@@ -210,8 +210,8 @@ namespace Rtx64Monitor
 					catch (Exception ex)
 					{
 						// On a folder read error the status label keeps its previous text.
-						int num = (int) MessageBox.Show((Window) this, string.Format("Error getting monitoring folder {0}\n{1}", (object) MainWindow.MonitorSubsystem.LogFolder, (object) MainWindow.GetExtendedExceptionMessage(ex)), this.Title, MessageBoxButton.OK, MessageBoxImage.Hand);
-						MainWindow.UpdateCurrentPage();
+						MessageBox.Show(this, string.Format("Error getting monitoring folder {0}\n{1}", MonitorSubsystem.LogFolder, GetExtendedExceptionMessage(ex)), this.Title, MessageBoxButton.OK, MessageBoxImage.Hand);
+						UpdateCurrentPage();
 						return;
 					}
                     // Drops any name where a letter or comma follows another character, so
@@ -223,41 +223,40 @@ namespace Rtx64Monitor
                     if (list.Count > 0)
 					{
 						list.Sort();
-						string str = list[list.Count - 1];
-						text.Text = string.Format("Started session {0}", (object) str);
-						this.MonitorStatus.Content = (object) text;
+						text.Text = string.Format("Started session {0}", list[list.Count - 1]);
+						this.MonitorStatus.Content = text;
 					}
-					if (MainWindow.MonitorSubsystem.State == IntervalZero.RTX64.Monitor.Subsystem.MonitorState.Running)
+					if (MonitorSubsystem.State == IntervalZero.RTX64.Monitor.Subsystem.MonitorState.Running)
 					{
 						// On the trigger page the check box is cleared instead of calling the
 						// direct resets below.
-						if (MainWindow.CurrentPage is TriggerEventsPage)
+						if (CurrentPage is TriggerEventsPage)
 						{
-							TriggerEventsPage currentPage = MainWindow.CurrentPage as TriggerEventsPage;
+							TriggerEventsPage currentPage = CurrentPage as TriggerEventsPage;
 							bool? isChecked = currentPage.UseTriggerEventsCheckBox.IsChecked;
 							if (isChecked.HasValue && isChecked.Value)
 								currentPage.UseTriggerEventsCheckBox.IsChecked = new bool?(false);
 						}
 						else
 						{
-							MainWindow.MonitorSubsystem.ResetAllTriggers();
+							MonitorSubsystem.ResetAllTriggers();
 							// Passes 1000 entries, each holding the enum's default value.
-							MainWindow.MonitorSubsystem.ResetTriggersForCustomEvents(new IntervalZero.RTX64.Monitor.Subsystem.TriggerKinds[1000]);
+							MonitorSubsystem.ResetTriggersForCustomEvents(new IntervalZero.RTX64.Monitor.Subsystem.TriggerKinds[1000]);
 						}
 					}
-					MainWindow.UpdateCurrentPage();
+					UpdateCurrentPage();
 					return;
 				}
-				text.Text = string.Format("{0}", flag2 ? (object) "Enabled" : (object) "Disabled");
-				this.MonitorStatus.Content = (object) text;
-				MainWindow.UpdateCurrentPage();
+				text.Text = enabled ? "Enabled" : "Disabled";
+				this.MonitorStatus.Content = text;
+				UpdateCurrentPage();
 				this.UpdateLayout();
 			}
 		}
 
 		private static void UpdateCurrentPage()
 		{
-			IMonitorPage currentPage = MainWindow.CurrentPage as IMonitorPage;
+			IMonitorPage currentPage = CurrentPage as IMonitorPage;
 			if (currentPage == null)
 				return;
 			currentPage.UpdateUserInterface();
@@ -265,7 +264,7 @@ namespace Rtx64Monitor
 
 		private void WindowLoaded(object sender, RoutedEventArgs e)
 		{
-			MainWindow.RegisterForNetworkConnectivity();
+			RegisterForNetworkConnectivity();
 			this.UpdateUserInterfaceStatus();
 		}
 
@@ -312,22 +311,22 @@ namespace Rtx64Monitor
 		{
 			// Marks every UI-thread exception handled so the app keeps running. Yes shuts down
 			// with exit code 0; No continues.
-			Application.Current.DispatcherUnhandledException += (DispatcherUnhandledExceptionEventHandler) ((sender, args) => MainWindow.WindowInstance.Dispatcher.Invoke((Action) (() =>
+			Application.Current.DispatcherUnhandledException += (sender, args) => WindowInstance.Dispatcher.Invoke(() =>
 			{
-				bool? nullable = new ExceptionDialog()
+				bool? closeRequested = new ExceptionDialog()
 				{
-					Owner = ((Window) MainWindow.WindowInstance),
-					DialogTitleText = MainWindow.WindowInstance.Title,
+					Owner = WindowInstance,
+					DialogTitleText = WindowInstance.Title,
 					Message = "An unexpected error has occurred.",
 					ErrorType = MessageBoxImage.Exclamation,
-					AdditionalText = string.Format("It is recommended that you close and reopen the {0} Monitor Utility.\n\nClick Yes to close or No to continue.", (object) "RTX64 3.4"),
+					AdditionalText = string.Format("It is recommended that you close and reopen the {0} Monitor Utility.\n\nClick Yes to close or No to continue.", "RTX64 3.4"),
 					ExceptionToDisplay = args.Exception
 				}.ShowDialog();
 				args.Handled = true;
-				if (!nullable.Value)
+				if (!closeRequested.Value)
 					return;
 				Application.Current.Shutdown(0);
-			})));
+			});
 		}
 
 		private void OpenControlPanel(object sender, RoutedEventArgs e)
@@ -335,13 +334,13 @@ namespace Rtx64Monitor
 			// Starts the process on a worker thread; errors are shown back on the UI thread.
 			// RTX64Dir must end with a path separator.
 			BackgroundWorker backgroundWorker = new BackgroundWorker();
-			backgroundWorker.DoWork += (DoWorkEventHandler) ((o, args) =>
+			backgroundWorker.DoWork += (o, args) =>
 			{
 				Process process = new Process()
 				{
 					EnableRaisingEvents = true,
 					StartInfo = {
-						FileName = string.Format("{0}bin\\{1}", (object) Environment.GetEnvironmentVariable("RTX64Dir"), (object) "RTX64ControlPanel.exe"),
+						FileName = string.Format("{0}bin\\{1}", Environment.GetEnvironmentVariable("RTX64Dir"), "RTX64ControlPanel.exe"),
 						Arguments = "NavigateToPageCmd /Rtx64ControlPanel;component/MonitorSettings.xaml",
 						UseShellExecute = false,
 						CreateNoWindow = true
@@ -353,29 +352,29 @@ namespace Rtx64Monitor
 				}
 				catch (Exception ex)
 				{
-					this.Dispatcher.Invoke((Action) (() =>
+					this.Dispatcher.Invoke(() =>
 					{
-						int num1 = (int) MessageBox.Show((Window) this, string.Format("{0}\n{1}", (object) "Error opening Control Panel", (object) MainWindow.GetExtendedExceptionMessage(ex)), this.Title, MessageBoxButton.OK, MessageBoxImage.Hand);
-					}));
+						MessageBox.Show(this, string.Format("{0}\n{1}", "Error opening Control Panel", GetExtendedExceptionMessage(ex)), this.Title, MessageBoxButton.OK, MessageBoxImage.Hand);
+					});
 				}
 				process.Close();
-			});
+			};
 			// Runs as soon as Start returns. If the Control Panel window does not exist yet,
 			// nothing is brought forward.
-			backgroundWorker.RunWorkerCompleted += (RunWorkerCompletedEventHandler) ((o, args) =>
-				MainWindow.BringToFront(string.Format("{0} Control Panel", (object) "RTX64 3.4")));
-			backgroundWorker.RunWorkerAsync((object) e);
+			backgroundWorker.RunWorkerCompleted += (o, args) =>
+				BringToFront(string.Format("{0} Control Panel", "RTX64 3.4"));
+			backgroundWorker.RunWorkerAsync(e);
 		}
 
 		private void RegisterMonitorStateChangeCallBack()
 		{
-			lock (MainWindow.RegisteryMonitorCallBackLock)
+			lock (RegisteryMonitorCallBackLock)
 			{
 				// Captured before Start so the first event compares against the state at
 				// registration.
-				this.LastSubsystemState = MainWindow.ControlSubsystem.State;
+				this.LastSubsystemState = ControlSubsystem.State;
 				this.RegistryMonitorStatus = new RegistryMonitor.RegistryMonitor("HKEY_LOCAL_MACHINE\\SYSTEM\\CurrentControlSet\\Control\\RTX64");
-				this.RegistryMonitorStatus.RegChanged += (EventHandler) ((sender, args) =>
+				this.RegistryMonitorStatus.RegChanged += (sender, args) =>
 				{
 					uint monitorStatus;
 					try
@@ -388,25 +387,25 @@ namespace Rtx64Monitor
 					}
 					// Refreshes only when MonitorState or the control subsystem state differs from
 					// the last seen pair; other changes under the key are ignored.
-					if (this.LastMonitorStatus == monitorStatus && this.LastSubsystemState == MainWindow.ControlSubsystem.State)
+					if (this.LastMonitorStatus == monitorStatus && this.LastSubsystemState == ControlSubsystem.State)
 						return;
 					this.LastMonitorStatus = monitorStatus;
-					this.LastSubsystemState = MainWindow.ControlSubsystem.State;
+					this.LastSubsystemState = ControlSubsystem.State;
 					// Events may arrive on another thread, so the refresh is marshalled to the
 					// dispatcher when needed.
 					if (this.CheckAccess())
 						this.SafeUpdateStatus();
 					else
 						this.Dispatcher.Invoke(new Action(this.SafeUpdateStatus));
-				});
+				};
 				// A monitor error triggers an unconditional refresh.
-				this.RegistryMonitorStatus.Error += (ErrorEventHandler) ((sender, args) =>
+				this.RegistryMonitorStatus.Error += (sender, args) =>
 				{
 					if (this.CheckAccess())
 						this.SafeUpdateStatus();
 					else
 						this.Dispatcher.Invoke(new Action(this.SafeUpdateStatus));
-				});
+				};
 				this.RegistryMonitorStatus.Start();
 			}
 		}
@@ -423,8 +422,8 @@ namespace Rtx64Monitor
 			RTX64Monitor.Properties.Settings.Default.Save();
 			if (this.RegistryMonitorStatus != null)
 				this.RegistryMonitorStatus.Stop();
-			if (MainWindow.SingleInstanceMutex != null)
-				MainWindow.SingleInstanceMutex.ReleaseMutex();
+			if (SingleInstanceMutex != null)
+				SingleInstanceMutex.ReleaseMutex();
 		}
 
 		/// <summary>
@@ -463,16 +462,16 @@ namespace Rtx64Monitor
 			}
 			if (string.Compare(browser, "iexplore.exe", StringComparison.CurrentCultureIgnoreCase) != 0)
 				return browser;
-			if (!MainWindow.InternetExplorerIsInstalled())
-				browser = string.Format("{0}bin\\RTX64HelpViewer.exe", (object) MainWindow.Rtx64Common);
+			if (!InternetExplorerIsInstalled())
+				browser = string.Format("{0}bin\\RTX64HelpViewer.exe", Rtx64Common);
 			return browser;
 		}
 
 		private static bool InternetExplorerIsInstalled()
 		{
 			// Under a 32-bit process this folder resolves to the x86 Program Files directory.
-			string programFiles = string.Format("{0}", (object) Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles));
-			return File.Exists(string.Format("{0}\\Internet Explorer\\iexplore.exe", (object) programFiles));
+			string programFiles = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+			return File.Exists(string.Format("{0}\\Internet Explorer\\iexplore.exe", programFiles));
 		}
 
 		private static void UpDateNetworkConnectivity()
@@ -481,10 +480,10 @@ namespace Rtx64Monitor
 			// leaves the previous value.
 			if (!NetworkInterface.GetIsNetworkAvailable())
 			{
-				MainWindow.HaveNetworkConnection = false;
+				HaveNetworkConnection = false;
 				return;
 			}
-			HttpWebRequest request = (HttpWebRequest) WebRequest.CreateDefault(new Uri(MainWindow.Rtx64HelpUrl));
+			HttpWebRequest request = (HttpWebRequest) WebRequest.CreateDefault(new Uri(Rtx64HelpUrl));
 			WebResponse response = null;
 			try
 			{
@@ -494,7 +493,7 @@ namespace Rtx64Monitor
 					string proxyCredentials = Environment.GetEnvironmentVariable("HTTP_PROXY_CREDENTIALS");
 					WebProxy webProxy = new WebProxy()
 					{
-						Address = new Uri(string.Format("http://{0}", (object) proxyAddress))
+						Address = new Uri(string.Format("http://{0}", proxyAddress))
 					};
 					if (!string.IsNullOrEmpty(proxyCredentials))
 					{
@@ -504,10 +503,10 @@ namespace Rtx64Monitor
 							SecureString password = new SecureString();
 							foreach (char c in credentialParts[1])
 								password.AppendChar(c);
-							webProxy.Credentials = (ICredentials) new NetworkCredential(credentialParts[0], password);
+							webProxy.Credentials = new NetworkCredential(credentialParts[0], password);
 						}
 					}
-					request.Proxy = (IWebProxy) webProxy;
+					request.Proxy = webProxy;
 				}
 				response = request.GetResponse();
 				Stream responseStream = response.GetResponseStream();
@@ -517,7 +516,7 @@ namespace Rtx64Monitor
 					{
 						string content = reader.ReadToEnd();
 						if (!string.IsNullOrEmpty(content))
-							MainWindow.HaveNetworkConnection = content.Contains("MadCap.Utilities.Url");
+							HaveNetworkConnection = content.Contains("MadCap.Utilities.Url");
 					}
 				}
 				response.Close();
@@ -532,9 +531,9 @@ namespace Rtx64Monitor
 		public static void RegisterForNetworkConnectivity()
 		{
 			// Checked once at startup on a worker thread, then again on every availability change.
-			NetworkChange.NetworkAvailabilityChanged += (NetworkAvailabilityChangedEventHandler) (async (sender, args) =>
-				await Task.Factory.StartNew(new Action(MainWindow.UpDateNetworkConnectivity)));
-			Task.Factory.StartNew(new Action(MainWindow.UpDateNetworkConnectivity));
+			NetworkChange.NetworkAvailabilityChanged += async (sender, args) =>
+				await Task.Factory.StartNew(new Action(UpDateNetworkConnectivity));
+			Task.Factory.StartNew(new Action(UpDateNetworkConnectivity));
 		}
 
 		public static bool HaveNetworkConnection { get; set; }
@@ -544,21 +543,21 @@ namespace Rtx64Monitor
 			get
 			{
 				// Cached only once non-empty; an empty result is read again on the next access.
-				if (!string.IsNullOrEmpty(MainWindow._rtx64HelpUrl))
-					return MainWindow._rtx64HelpUrl;
-				MainWindow._rtx64HelpUrl = RTX64Registry.ReadRegistry(Registry.LocalMachine, "SOFTWARE\\IntervalZero\\RTX64", "HelpUrl").ToString();
-				return MainWindow._rtx64HelpUrl;
+				if (!string.IsNullOrEmpty(_rtx64HelpUrl))
+					return _rtx64HelpUrl;
+				_rtx64HelpUrl = RTX64Registry.ReadRegistry(Registry.LocalMachine, "SOFTWARE\\IntervalZero\\RTX64", "HelpUrl").ToString();
+				return _rtx64HelpUrl;
 			}
 		}
 
 		private static void LaunchHelp()
 		{
 			string arguments;
-			if (MainWindow.HaveNetworkConnection)
+			if (HaveNetworkConnection)
 			{
 				// For example, a HelpUrl of "h/" gives "\"h/#1016\"", quoted so the browser
 				// receives a single argument.
-				arguments = string.Format("{0}{1}#{2}{3}", (object) '"', (object) MainWindow.Rtx64HelpUrl, (object) MainWindow.HelpTopicId, (object) '"');
+				arguments = string.Format("{0}{1}#{2}{3}", '"', Rtx64HelpUrl, HelpTopicId, '"');
 			}
 			else
 			{
@@ -567,38 +566,38 @@ namespace Rtx64Monitor
 				string rtx64Dir = Environment.GetEnvironmentVariable("RTX64DIR");
 				if (string.IsNullOrEmpty(rtx64Dir))
 				{
-					MessageBox.Show((Window) MainWindow.WindowInstance, "The RTX64 help system is either not installed or cannot be found.");
+					MessageBox.Show(WindowInstance, "The RTX64 help system is either not installed or cannot be found.");
 					return;
 				}
 				string helpFile = Path.Combine(rtx64Dir, "help\\HTML5 Help\\RTX64_Help_CSH.htm");
 				if (!File.Exists(helpFile))
 				{
-					MessageBox.Show((Window) MainWindow.WindowInstance, "The RTX64 help system is either not installed or cannot be found.");
+					MessageBox.Show(WindowInstance, "The RTX64 help system is either not installed or cannot be found.");
 					return;
 				}
-				string helpFileUrl = string.Format("{0}{1}", (object) "File://", (object) helpFile);
-				arguments = string.Format("{0}{1}#{2}{3}", (object) '"', (object) helpFileUrl, (object) MainWindow.HelpTopicId, (object) '"');
+				string helpFileUrl = string.Format("{0}{1}", "File://", helpFile);
+				arguments = string.Format("{0}{1}#{2}{3}", '"', helpFileUrl, HelpTopicId, '"');
 			}
-			string browser = MainWindow.GetStandardBrowserPath() ?? "iexplorer";
+			string browser = GetStandardBrowserPath() ?? "iexplorer";
 			try
 			{
 				Process.Start(browser, arguments);
 			}
 			catch (Exception ex)
 			{
-				MessageBox.Show((Window) MainWindow.WindowInstance, string.Format("Error opening Rtx64Help! {0}", (object) ex));
+				MessageBox.Show(WindowInstance, string.Format("Error opening Rtx64Help! {0}", ex));
 			}
 		}
 
 		private void HelpMouseUp(object sender, MouseButtonEventArgs e)
 		{
-			MainWindow.LaunchHelp();
+			LaunchHelp();
 		}
 
 		private void NavigateToManualStartStopPagePreviewMouseUp(object sender, MouseButtonEventArgs e)
 		{
 			// Clicking the page already shown does nothing.
-			if (MainWindow.CurrentPage is ManualStartStopPage)
+			if (CurrentPage is ManualStartStopPage)
 				return;
 			this.CurrentPageFrame.Source = new Uri("/RTX64Monitor;component/ManualStartStopPage.xaml", UriKind.RelativeOrAbsolute);
 			// Disables the clicked entry and re-enables all the others.
@@ -607,7 +606,7 @@ namespace Rtx64Monitor
 
 		private void NavigateToCollectionEventsPagePreviewMouseUp(object sender, MouseButtonEventArgs e)
 		{
-			if (MainWindow.CurrentPage is CollectionEventsPage)
+			if (CurrentPage is CollectionEventsPage)
 				return;
 			this.CurrentPageFrame.Source = new Uri("/RTX64Monitor;component/CollectionEventsPage.xaml", UriKind.RelativeOrAbsolute);
 			this.SetCurrentNavigationElement(sender);
@@ -615,7 +614,7 @@ namespace Rtx64Monitor
 
 		private void NavigateToTriggerEventsPagePreviewMouseUp(object sender, MouseButtonEventArgs e)
 		{
-			if (MainWindow.CurrentPage is TriggerEventsPage)
+			if (CurrentPage is TriggerEventsPage)
 				return;
 			this.CurrentPageFrame.Source = new Uri("/RTX64Monitor;component/TriggerEventsPage.xaml", UriKind.RelativeOrAbsolute);
 			this.SetCurrentNavigationElement(sender);
@@ -623,7 +622,7 @@ namespace Rtx64Monitor
 
 		private void NavigateToManageSessionLogsPagePreviewMouseUp(object sender, MouseButtonEventArgs e)
 		{
-			if (MainWindow.CurrentPage is ManageSessionLogsPage)
+			if (CurrentPage is ManageSessionLogsPage)
 				return;
 			this.CurrentPageFrame.Source = new Uri("/RTX64Monitor;component/ManageSessionLogsPage.xaml", UriKind.RelativeOrAbsolute);
 			this.SetCurrentNavigationElement(sender);
@@ -631,7 +630,7 @@ namespace Rtx64Monitor
 
 		private void WindowSizeChanged(object sender, SizeChangedEventArgs e)
 		{
-			MainWindow.UpdateCurrentPage();
+			UpdateCurrentPage();
 		}
 
 		private void WindowPreviewKeyUp(object sender, KeyEventArgs e)
@@ -639,7 +638,7 @@ namespace Rtx64Monitor
 			switch (e.Key)
 			{
 				case Key.F1:
-					MainWindow.LaunchHelp();
+					LaunchHelp();
 					e.Handled = true;
 					break;
 				case Key.F5:

@@ -302,11 +302,11 @@ namespace Rtx64Monitor
 
             directoryNames.Sort();
 
-            foreach (var titItem in directoryNames.Select(directoryName => new TextBlock() { Text = String.Format("{0}", directoryName) }))
+            foreach (var titleItem in directoryNames.Select(directoryName => new TextBlock() { Text = directoryName }))
             {
                 // Inserting each sorted name at index 0 leaves the list in descending order, so
                 // index 0 holds the last name alphabetically.
-                comboBox.Items.Insert(0, titItem);
+                comboBox.Items.Insert(0, titleItem);
             }
 
             SessionLogNameComboBox.SelectedIndex = 0;
