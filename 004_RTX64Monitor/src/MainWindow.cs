@@ -155,14 +155,14 @@ namespace Rtx64Monitor
 				if (!SingleInstanceMutex.WaitOne(0))
 					throw new Exception("Failed get mutex");
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				try
 				{
 					BringToFront(this.Title);
 					Process.GetCurrentProcess().Kill();
 				}
-				catch (Exception ex1)
+				catch (Exception)
 				{
 				}
 				this.Close();
@@ -178,7 +178,7 @@ namespace Rtx64Monitor
 				// registry event refreshes only on a real change. An unreadable value counts as 0.
 				this.LastMonitorStatus = Convert.ToUInt32(RTX64Registry.ReadRegistry(Registry.LocalMachine, "SYSTEM\\CurrentControlSet\\Control\\RTX64", "MonitorState"));
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				this.LastMonitorStatus = 0U;
 			}
@@ -235,7 +235,7 @@ namespace Rtx64Monitor
 							TriggerEventsPage currentPage = CurrentPage as TriggerEventsPage;
 							bool? isChecked = currentPage.UseTriggerEventsCheckBox.IsChecked;
 							if (isChecked.HasValue && isChecked.Value)
-								currentPage.UseTriggerEventsCheckBox.IsChecked = new bool?(false);
+								currentPage.UseTriggerEventsCheckBox.IsChecked = false;
 						}
 						else
 						{
@@ -381,7 +381,7 @@ namespace Rtx64Monitor
 					{
 						monitorStatus = Convert.ToUInt32(RTX64Registry.ReadRegistry(Registry.LocalMachine, "SYSTEM\\CurrentControlSet\\Control\\RTX64", "MonitorState"));
 					}
-					catch (Exception ex)
+					catch (Exception)
 					{
 						monitorStatus = 0U;
 					}
@@ -521,7 +521,7 @@ namespace Rtx64Monitor
 				}
 				response.Close();
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 				if (response != null)
 					response.Close();
